@@ -1,0 +1,20 @@
+using System.Xml.Linq;
+
+using Lanvonor.DataCache;
+using Lanvonor.POU;
+using Lanvonor.Utility;
+using Lanvonor.Utility.Messages;
+
+namespace Lanvonor.Instructions
+{
+  /// <summary>
+  /// Math blocks need no handling beyond the Block base class.
+  /// </summary>
+  internal class BasicMath : Block
+  {
+    public BasicMath(XElement instr, Data data, POU.Pou pou, bool annotateID)
+      :base(instr, data, pou, annotateID)
+    {
+    }
+  }
+}

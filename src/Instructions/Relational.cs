@@ -1,0 +1,20 @@
+using System.Xml.Linq;
+
+using Lanvonor.DataCache;
+using Lanvonor.POU;
+using Lanvonor.Utility;
+using Lanvonor.Utility.Messages;
+
+namespace Lanvonor.Instructions
+{
+  /// <summary>
+  /// Relational blocks need no handling beyond the Block base class.
+  /// </summary>
+  internal class Relational : Block
+  {
+    public Relational(XElement instr, Data data, POU.Pou pou, bool annotateID)
+      :base(instr, data, pou, annotateID)
+    {
+    }
+  }
+}
