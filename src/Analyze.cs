@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using System.Text.RegularExpressions;
 
 using Lanvonor.Program.CommandLine.Definition;
+using SummaryFlags = Lanvonor.Program.CommandLine.Definition.SummaryFlags;
 using Lanvonor.Instructions;
 using Lanvonor.POU;
 using Lanvonor.Analysis.Sections;

@@ -4,10 +4,8 @@ using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
 
-using Lanvonor.Exception;
 using Lanvonor.Utility.Messages;
 using Lanvonor.Utility;
-using Lanvonor.Users;
 
 namespace Lanvonor
 {

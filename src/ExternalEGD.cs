@@ -11,7 +11,7 @@ using Lanvonor.Reporting.Access;
 using Lanvonor.Utility;
 using Lanvonor.Utility.Messages;
 using Lanvonor.Variables;
-using Lanvonor.Variables.Access;
+using static Lanvonor.Variables.Access;
 
 namespace Lanvonor
 {
@@ -203,8 +203,8 @@ namespace Lanvonor
             String indent4 = new String(' ', baseIndent + 7);
 
             AccessCriteriaOpt acc = new AccessCriteriaOpt();
-            acc.InputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.CrossExamined : AccessCriteriaOpt.State.Unexamined;
-            acc.OutputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.Unexamined : AccessCriteriaOpt.State.CrossExamined;
+            acc.InputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.Set : AccessCriteriaOpt.State.Ignore;
+            acc.OutputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.Ignore : AccessCriteriaOpt.State.Set;
             // A dotted name is created as Local, and any other name as Global.
             Variable.Class cls = name.Contains('.') ? Variable.Class.Local : Variable.Class.Global;
 
@@ -296,8 +296,8 @@ namespace Lanvonor
 
             AccessType acType = exchg.ModeType == Exchange.EModeType.Consumed ? AccessType.Read : AccessType.Write;
             AccessCriteriaOpt acc = new AccessCriteriaOpt();
-            acc.InputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.CrossExamined : AccessCriteriaOpt.State.Unexamined;
-            acc.OutputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.Unexamined : AccessCriteriaOpt.State.CrossExamined;
+            acc.InputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.Set : AccessCriteriaOpt.State.Ignore;
+            acc.OutputScan = exchg.ModeType == Exchange.EModeType.Consumed ? AccessCriteriaOpt.State.Ignore : AccessCriteriaOpt.State.Set;
 
             MsgList.WriteLine(flag, MsgElement.Severity.Normal);
             MsgList.WriteLine(flag, MsgElement.Severity.Normal, null,

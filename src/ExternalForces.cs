@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
 
-using Lanvonor.Exception;
 using Lanvonor.Utility.Messages;
 using Lanvonor.Utility;
 using Lanvonor.Variables;

@@ -211,7 +211,7 @@ namespace Lanvonor {
 
             if ((data == null) || (module == null)) return (false);
 
-            foreach (Group group in module.Groups) {
+            foreach (Lanvonor.Hardware.Xml.Group group in module.Groups) {
                 // Find certain desired groups to place in the memory blocks
                 if (RefGroups.Contains(group.Name)) {
                     List<string> refAreas = new List<string>();

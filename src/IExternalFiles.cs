@@ -1,10 +1,7 @@
 #region Using Directives
 using System.Collections.Generic;
 
-using Lanvonor.Exceptions;
-using Lanvonor.Executive;
 using Lanvonor.Instructions;
-using Lanvonor.Mef;
 using Lanvonor.Utility.Messages;
 #endregion
 

@@ -17,6 +17,14 @@ namespace Lanvonor.Extensions
             // An empty string counts as blank, as does any string made only of whitespace.
             return ((s == null) || (s.Trim().Length == 0));
         }
+
+        /// <summary>
+        /// Shorthand for string.Format with this string as the format
+        /// </summary>
+        public static string f(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
     }
 
 }

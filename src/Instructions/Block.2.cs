@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using Lanvonor.Variables;
 using Lanvonor.Extensions;
-using Lanvonor.Variables.Access;
+using static Lanvonor.Variables.Access;
 
 namespace Lanvonor.Instructions
 {

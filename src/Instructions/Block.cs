@@ -11,7 +11,7 @@ using Lanvonor.Instructions.Utility;
 using Lanvonor.POU;
 using Lanvonor.Reporting.Access;
 using Lanvonor.Utility.Messages;
-using Lanvonor.Variables.Access;
+using static Lanvonor.Variables.Access;
 
 namespace Lanvonor.Instructions
 {

@@ -1,7 +1,6 @@
 #region Using Directives
 using System.Collections.Generic;
 
-using Lanvonor.Exceptions;
 using Lanvonor.Utility.Messages;
 using Lanvonor.Variables;
 using Lanvonor.Reporting;
@@ -23,10 +22,5 @@ namespace Lanvonor.Instructions
         /// Each key maps to a list, so several incoming connections can share one key.
         /// </summary>
         Dictionary<string, List<ConnectionIn>> connectionsIn { get; set; }
-    }
-
-    interface IConnectionInList
-    {
-        List<ConnectionIn> connectionsIn { get; set; }
     }
 }

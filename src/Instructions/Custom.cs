@@ -8,7 +8,6 @@ using Lanvonor.Instructions.Utility;
 using Lanvonor.POU;
 using Lanvonor.Utility.Messages;
 using Lanvonor.Variables;
-using Lanvonor.Variables.Tables;
 
 namespace Lanvonor.Instructions
 {

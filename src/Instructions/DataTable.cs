@@ -4,7 +4,6 @@ using Lanvonor.DataCache;
 using Lanvonor.POU;
 using Lanvonor.Utility;
 using Lanvonor.Utility.Messages;
-using Lanvonor.Variables.Tables;
 
 namespace Lanvonor.Instructions
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Lanvonor.DataCache;
 using Lanvonor.Utility.Messages;
 using System.Text.RegularExpressions;
-using Lanvonor.Common;
 using Lanvonor.Program.Licensing;
 using System.Diagnostics;
 using Lanvonor.Program.CommandLine.Processing;
@@ -14,11 +13,9 @@ using System.IO;
 using Lanvonor.Reporting.Structure;
 using Lanvonor.Analysis.Sections;
 using Lanvonor.Reporting.Access;
-using Lanvonor.Reporting.Common;
 using Lanvonor.Utility;
 using Lanvonor.Program.CommandLine.Definition.SummaryFlags;
 using Ionic.Zip;
-using Ionic.Utils;
 using Lanvonor.Analysis.Utility;
 using Definition = Lanvonor.Program.CommandLine.Definition;
 using Processing = Lanvonor.Program.CommandLine.Processing;
@@ -484,13 +481,13 @@ namespace Lanvonor.Program
                 MsgList reportErrors = new MsgList();
 
                 // Generate reports as specified
-                bool success = false;
+                bool success = true;
                 if (reportDefinition.ReportVars.IsSet)
                 {
                     string reportDir = reportDefinition.ReportDir.IsSet ? reportDefinition.ReportDir.Value : string.Empty;
-                    // success stays false when -r is not given, so a run without -r ends with
-                    // RetCode_FailReporting. All report parameter sets are produced in one call,
-                    // and their messages are collected in reportErrors for later display.
+                    // A run without -r has no reports to fail. All report parameter sets are
+                    // produced in one call, and their messages are collected in reportErrors for
+                    // later display.
                     success = Reporting.Access.Reporting.VarReportList(thedata, sp, reportParamDefinitions, reportDir, reportErrors, new MsgFlag(false) { Normal = true });
                 }
 

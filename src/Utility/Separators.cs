@@ -27,7 +27,10 @@ namespace Lanvonor.Utility
             Group = 0,
             Section,
             SubSection,
-            SubSubSection
+            SubSubSection,
+            Report,
+            Request,
+            Action
         }
 
         public const char Group = '#';
@@ -88,7 +91,7 @@ namespace Lanvonor.Utility
         /// <summary>
         /// Writes a framed heading: an optional blank line, then divider, tag, divider.
         /// </summary>
-        public static void GenericSection(MsgFlag flag, Type type, int indent, int padding, string tag, bool newLine)
+        public static void GenericSection(MsgFlag flag, Type type, int indent, int padding, string tag, bool newLine = true)
         {
             // Divider width comes from the tag length, so a null tag throws here before anything
             // is written.

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 
+using Lanvonor.Extensions;
 using Lanvonor.Utility;
 using Lanvonor.Utility.Messages;
 
@@ -432,7 +433,7 @@ namespace Lanvonor.Variables {
         #endregion
 
         #region Constructors
-        public Address(string address, bool isSystemVariable) {
+        public Address(string address, bool isSystemVariable = false) {
             Update(address, isSystemVariable);
         }
         #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 
+using Lanvonor.Extensions;
 using Lanvonor.Utility;
 using Lanvonor.Utility.Messages;
 
@@ -82,7 +83,7 @@ namespace Lanvonor.Variables {
         /// <summary>
         /// Return variable name including array indices, if any.
         /// </summary>
-        public string GetOffset(int? d1, int? d2) {
+        public string GetOffset(int? d1, int? d2 = null) {
             // A name that already holds indices is returned as is, and the passed indices are
             // ignored. Passing no indices also returns the name unchanged.
             if (this._isArrayElement || (d1 == null && d2 == null))

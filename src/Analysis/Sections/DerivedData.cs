@@ -12,7 +12,6 @@ namespace Lanvonor.Analysis.Sections
   using Variables;
   using Instructions.Utility;
   using Lanvonor.Utility.Messages;
-  using Utility.Attributes;
 
   class DerivedData
   {

@@ -10,7 +10,7 @@ namespace Lanvonor.Analysis.Sections
     using Lanvonor.Variables;                          /* Variables                                        */
     using Lanvonor.Utility.Messages;
     using Lanvonor.Utility;                            /* Useful bits and pieces                           */
-    using Lanvonor.Utility.Regexes;                    /* support Regexes                                  */
+    using static Lanvonor.Utility.Regexes;                   /* support Regexes                                  */
 
     /* <summary>
      * Process variables associated with Function Blocks and Functions
@@ -42,7 +42,7 @@ namespace Lanvonor.Analysis.Sections
             string stringTemp;
 
             string caption = "Interface";
-            Utility.Separators.GenericSection(_flag, Utility.Separators.Type.SubSection, _indent, 2, caption, true);
+            Lanvonor.Utility.Separators.GenericSection(_flag, Lanvonor.Utility.Separators.Type.SubSection, _indent, 2, caption, true);
 
             /* Process each of the variable sections */
             IEnumerable<System.Xml.Linq.XElement> interfaces = from ifc in _iface.Elements() select ifc;
@@ -89,7 +89,7 @@ namespace Lanvonor.Analysis.Sections
 
             /* Name of the variables section - eg localVars, inputVars etc */
             string ifcName = ifc.Name.ToString();
-            Utility.Separators.GenericSection(_flag, Utility.Separators.Type.SubSubSection, indent, 2, ifcName, true);
+            Lanvonor.Utility.Separators.GenericSection(_flag, Lanvonor.Utility.Separators.Type.SubSubSection, indent, 2, ifcName, true);
 
             /* Check what kind of variables these are in order to adorn the variables with a slightly different name */
             Variable.Class varClass = Variable.Class.Unknown;

@@ -6,7 +6,6 @@ namespace Lanvonor.Analysis.Sections
     using System.Xml.Linq;
     using Lanvonor.Analysis;
     using Lanvonor.Analysis.Utility;
-    using Lanvonor.Common;
     using Lanvonor.Instructions;
     using Lanvonor.Instructions.Utility;
     using Lanvonor.Utility.Messages;

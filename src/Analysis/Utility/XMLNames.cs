@@ -5,13 +5,13 @@ using Lanvonor.Extensions;
 namespace Lanvonor.Analysis.Utility
 {
 	// holds handy XElement and name factories
-	class XMLNames
+	static class XMLNames
 	{
 		/// <summary>
 		/// Returns null when the attribute is absent, blank or not an integer, so callers decide
 		/// what is required.
 		/// </summary>
-		public static int? IntAttribute(XElement el, string attrName)
+		public static int? IntAttribute(this XElement el, string attrName)
 		{
 			var attr = el.Attribute(attrName);
 			if (attr != null)
@@ -32,7 +32,7 @@ namespace Lanvonor.Analysis.Utility
 		/// <summary>
 		/// Unlike IntAttribute, an empty value is returned as is rather than as null.
 		/// </summary>
-		public static string StrAttribute(XElement el, string attrName)
+		public static string StrAttribute(this XElement el, string attrName)
 		{
 			var attr = el.Attribute(attrName);
 			if (attr != null)
@@ -65,6 +65,9 @@ namespace Lanvonor.Analysis.Utility
 		public static string DataInit_El = "DataInit";
 		public static string DataInit_Attr_Length = "length";
 		public static string AddData_El = "addData";
+		public static string BlockType_El = "BlockType";
+		public static string Body_El = "body";
+		public static string Interface_El = "interface";
 
 		public static string InstrInfo_El = "InstrInfo";
 		public static string InstrInfo_Attr_InstrID = "InstrID";

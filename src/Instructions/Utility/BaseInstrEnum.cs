@@ -33,6 +33,8 @@ namespace Lanvonor.Instructions.Utility
         /// declared last, it takes the highest underlying value, so new known types belong above it
         /// to keep the existing members' values unchanged.
         /// </summary>
-        Unknown
+        Unknown,
+        /// <summary>No instruction: the end of a walk along a rung.</summary>
+        Null
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Lanvonor.Variables.Access;
+using static Lanvonor.Variables.Access;
 using Lanvonor.Variables;
 using System.Text.RegularExpressions;
 
@@ -366,7 +366,7 @@ namespace Lanvonor.Reporting.Access
         /// s/S, w/W, x/X, b/B. Its output can therefore be parsed back into equal criteria. For
         /// example, Read=Set and Write=NotSet give "Rw", or "[Read] [Not Write]" when expanded.
         /// </summary>
-        public string Dump1(bool expanded)
+        public string Dump1(bool expanded = false)
         {
             StringBuilder dest = new StringBuilder();
 

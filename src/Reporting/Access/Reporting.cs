@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Linq;
 using Lanvonor.Program.CommandLine.Definition;
+using SummaryFlags = Lanvonor.Program.CommandLine.Definition.SummaryFlags;
 using Lanvonor.Program.CommandLine.Processing;
 using Lanvonor.Utility.Messages;
 using Lanvonor.Extensions;
@@ -105,12 +106,12 @@ namespace Lanvonor.Reporting.Access
 
 
     /// <summary>
-    /// Compares one access flag with a criterion: DontCare always matches, NotSet needs the flag
+    /// Compares one access flag with a criterion: Ignore always matches, NotSet needs the flag
     /// false, Set needs it true; any other state never matches.
     /// </summary>
     static private bool Criteria(AccessCriteriaOpt.State criteriaState, bool variableState)
       {
-      if (criteriaState == AccessCriteriaOpt.State.DontCare)
+      if (criteriaState == AccessCriteriaOpt.State.Ignore)
         {
         return true;
         }

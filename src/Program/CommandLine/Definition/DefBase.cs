@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Lanvonor.Program.CommandLine.Processing;
-using Lanvonor.Program.Licensing.Licensed;
+using static Lanvonor.Program.Licensing.Licensed;
 
 namespace Lanvonor.Program.CommandLine.Definition {
   internal class DefBase :IArgOptions {

@@ -84,9 +84,10 @@ namespace Lanvonor.Program.CommandLine.Definition
 					ReportParamDef rpd = new ReportParamDef();
 					List<IArgOptions> optList = new List<IArgOptions>();
 					optList.Add(rpd);
-					// A fresh processor per line keeps one line's results apart from the next.
+					// A fresh processor per line keeps one line's results apart from the next, and
+					// checks the line's options against the program's own licence.
 					// Messages are prefixed "file(line)", e.g. "defs.txt(3)".
-					ArgProcessing rpdArgObj = new ArgProcessing(null, null, null, null, null, null, optList, null);
+					ArgProcessing rpdArgObj = new ArgProcessing(progArgs.Licensed, null, null, null, null, null, optList, null);
 					rpdArgObj.ErrorPrefix = string.Format("{0}({1})", Path.GetFileName(ReportDefFile.Value), lineNum);
 					rpdArgObj.Process(rpdArgs);
 					if (!rpdArgObj.IsValid)

@@ -51,6 +51,7 @@ namespace Lanvonor.Program.CommandLine.Processing
 		public List<string> Unused				{ get {		return _unused; } }
 		public List<string> Messages			{ get {		return _messages; }  }
 		public bool IsValid						{ get {		return _isValid; } }
+		public Licensed Licensed				{ get {		return _licensed; } }
 		
 		public ArgProcessing
 				(
@@ -397,8 +398,8 @@ namespace Lanvonor.Program.CommandLine.Processing
 				// note was printed.
 				isSpaced = false;																				// Track if we've printed any additional lines
 
-				// Disallowed, and any mode not listed below, print no wildcard note.
-				if (item.HasParameter && item.ParameterWildCards != WildCards.Disallowed)
+				// None, and any mode not listed below, print no wildcard note.
+				if (item.HasParameter && item.ParameterWildCards != WildCards.None)
 				{
 					string wc = null;
 					switch (item.ParameterWildCards)

@@ -1,4 +1,4 @@
-using Lanvonor.Program.Licensing.Licensed;
+using static Lanvonor.Program.Licensing.Licensed;
 
 namespace Lanvonor.Program.CommandLine.Processing
 {

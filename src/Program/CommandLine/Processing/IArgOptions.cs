@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Lanvonor.Program.Licensing.Licensed;
+using static Lanvonor.Program.Licensing.Licensed;
 
 namespace Lanvonor.Program.CommandLine.Processing
 {

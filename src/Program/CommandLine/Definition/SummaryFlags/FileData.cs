@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lanvonor.Program.CommandLine.Processing;
-using Lanvonor.Render;
-using Lanvonor.Utility.FileSearch;
 using Lanvonor.Reporting.Access;
 using Lanvonor.Utility.Messages;
 
