@@ -465,13 +465,13 @@ namespace Lanvonor.Analysis.Sections
         /// <summary>
         /// Walks backwards through the input links from ins, giving every instruction still on rung
         /// zero the value currentRung. A non-zero rung that differs from currentRung is reported on
-        /// that instruction, and the walk still goes on through its inputs. Null instructions and
-        /// those of kind Null end the walk.
+        /// that instruction, and the walk still goes on through its inputs. Null instructions,
+        /// those of kind Null and the left power rail (always rung zero) end the walk.
         /// </summary>
         private void BackfillRungId(int currentRung, IInsBase ins)
         {
             string tag = "";
-            if (ins == null || ins.baseInstr == BaseInstrEnum.Null)
+            if (ins == null || ins.baseInstr == BaseInstrEnum.Null || ins.baseInstr == BaseInstrEnum.LeftPowerRail)
             {
                 return;
             }
