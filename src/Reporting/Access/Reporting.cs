@@ -63,8 +63,8 @@ namespace Lanvonor.Reporting.Access
             // FileMode.Create overwrites an existing report file of the same name.
             fs = new FileStream(reportFilepath, FileMode.Create, FileAccess.Write);
             wr = new StreamWriter(fs);
-            // While the report runs, console output goes to the file; it is flushed and restored
-            // right after, so later reports and messages go back to the real console.
+            // While the report runs, console output goes to the file; it is flushed, closed
+            // and restored right after, so later reports and messages go back to the real console.
             Console.SetOut(wr);
             ok = true;
             messages.Add(MsgElement.Severity.Normal, string.Format("{0}Directed to file {1}", summaryIndent, Path.GetFullPath(reportFilepath)));
@@ -79,6 +79,7 @@ namespace Lanvonor.Reporting.Access
             {
             result &= VarReport(data, files, report, iIndent, messages, flag);
             Console.Out.Flush();
+            Console.Out.Close();
             Console.SetOut(stdOut);
             }
           else
