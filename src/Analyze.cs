@@ -62,7 +62,7 @@ namespace Lanvonor
             string plu = (files.Count > 1) ? "s" : "";
             if (files.Count > 0)
             {
-                MsgList.WriteLine(flagSum, MsgElement.Severity.Normal, null, "Processing {0} files{1} from {2}\\", files.Count, plu, dir);
+                MsgList.WriteLine(flagSum, MsgElement.Severity.Normal, null, "Processing {0} file{1} from {2}\\", files.Count, plu, dir);
             }
 
             int indent = 2;
@@ -346,8 +346,9 @@ namespace Lanvonor
 
             // #################################################################
             // ##### pou body #####
-            var _ladderFlags = new Lanvonor.Analysis.Utility.LadderFlags(procFlags, msgFlags);
-            var _structTextFlags = new Lanvonor.Analysis.Utility.StructTextFlags(procFlags, msgFlags);
+            // The body follows flagBody, so a pou outside the name filter shows only its errors.
+            var _ladderFlags = new Lanvonor.Analysis.Utility.LadderFlags(procFlags, msgFlags) { MsgFlag = flagBody };
+            var _structTextFlags = new Lanvonor.Analysis.Utility.StructTextFlags(procFlags, msgFlags) { MsgFlag = flagBody };
 
             if (bodyLangEl != null)
             {

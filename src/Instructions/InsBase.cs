@@ -92,10 +92,10 @@ namespace Lanvonor.Instructions
 
         public virtual string ToString(int padding, bool rungNum = true)
         {
-            return $"{new string(' ', padding)}" +
-                   $"{(rungNum ? string.Format(rungFormat, this.rungId) : RungNumberPadding())}" +
-                   $"{BaseEnum.MakeString(this.baseInstr).ToUpper()} " +
-                   $"{IdText()}{AnnotateInputs()}".TrimEnd();
+            return ($"{new string(' ', padding)}" +
+                    $"{(rungNum ? string.Format(rungFormat, this.rungId) : RungNumberPadding())}" +
+                    $"{BaseEnum.MakeString(this.baseInstr).ToUpper()} " +
+                    $"{IdText()}{AnnotateInputs()}").TrimEnd();
         }
 
         /// <summary>

@@ -180,7 +180,7 @@ namespace Lanvonor.Analysis.Sections
                             if (isPreAssignment == false)
                             {
                                 // Write
-                                var tokenVar = _data.ByName(tokenValue);
+                                var tokenVar = _data.ByScopedName(_pou.Name, tokenValue, true);
                                 if (tokenVar != null)
                                 {
                                     // Variable Exists
@@ -205,7 +205,7 @@ namespace Lanvonor.Analysis.Sections
                             }
                             else
                             {
-                                var tokenVar = _data.ByName(tokenValue);
+                                var tokenVar = _data.ByScopedName(_pou.Name, tokenValue, true);
                                 if (tokenVar != null)
                                 {
                                     tokenVar.Access.IsRead = true;

@@ -1,0 +1,130 @@
+using Xunit;
+
+namespace Lanvonor.Tests
+{
+    public class AnalysisTests
+    {
+        static string Pin(string refId, string param = null)
+        {
+            return $"<connectionPointIn><relPosition x=\"0\" y=\"0\"/><connection refLocalId=\"{refId}\"{(param == null ? "" : $" formalParameter=\"{param}\"")}/></connectionPointIn>";
+        }
+
+        const string Pos = "<position x=\"0\" y=\"0\"/>";
+        const string Out = "<connectionPointOut><relPosition x=\"0\" y=\"0\"/></connectionPointOut>";
+
+        static string Program()
+        {
+            return "<project><types><pous>" +
+                "<pou name=\"Main\" pouType=\"function\"><interface><localVars>" +
+                "<variable name=\"Start\"><type><BOOL/></type></variable>" +
+                "<variable name=\"Motor\"><type><BOOL/></type></variable>" +
+                "<variable name=\"Count\"><type><INT/></type></variable>" +
+                "<variable name=\"Speed\"><type><INT/></type></variable>" +
+                "<variable name=\"T1\"><type><derived name=\"TON\"/></type></variable>" +
+                "</localVars></interface><body><LD>" +
+                $"<leftPowerRail localId=\"0\">{Pos}{Out}</leftPowerRail>" +
+                $"<contact localId=\"2\" height=\"1\" width=\"1\">{Pos}{Pin("0")}{Out}<variable>Start</variable><addData><InstrInfo InstrID=\"1\"/></addData></contact>" +
+                $"<inVariable localId=\"4\" height=\"1\" width=\"1\">{Pos}{Out}<expression>500</expression><addData><VarInfo Flags=\"0\" ConstType=\"1\"/></addData></inVariable>" +
+                $"<block localId=\"3\" height=\"2\" width=\"2\" typeName=\"TON\" instanceName=\"T1\">{Pos}<inputVariables>" +
+                $"<variable formalParameter=\"IN\">{Pin("2")}</variable><variable formalParameter=\"PT\">{Pin("4")}</variable></inputVariables>" +
+                $"<outputVariables><variable formalParameter=\"Q\">{Out}</variable><variable formalParameter=\"ET\">{Out}</variable></outputVariables>" +
+                "<addData><InstrInfo InstrID=\"100\"/></addData></block>" +
+                $"<coil localId=\"5\" height=\"1\" width=\"1\">{Pos}{Pin("3", "Q")}<variable>Motor</variable><addData><InstrInfo InstrID=\"13\"/></addData></coil>" +
+                $"<contact localId=\"6\" height=\"1\" width=\"1\">{Pos}{Pin("0")}{Out}<variable>Ghost</variable><addData><InstrInfo InstrID=\"1\"/></addData></contact>" +
+                $"<inVariable localId=\"7\" height=\"1\" width=\"1\">{Pos}{Out}<expression>Count</expression><addData><VarInfo Flags=\"0\"/></addData></inVariable>" +
+                $"<block localId=\"8\" height=\"2\" width=\"2\" typeName=\"MOVE_INT\">{Pos}<inputVariables>" +
+                $"<variable formalParameter=\"EN\">{Pin("6")}</variable><variable formalParameter=\"IN\">{Pin("7")}</variable></inputVariables>" +
+                $"<outputVariables><variable formalParameter=\"Q\">{Out}</variable></outputVariables>" +
+                "<addData><InstrInfo InstrID=\"200\"/></addData></block>" +
+                $"<outVariable localId=\"9\" height=\"1\" width=\"1\">{Pos}{Pin("8", "Q")}<expression>Speed</expression><addData><VarInfo Flags=\"0\"/></addData></outVariable>" +
+                "</LD></body><addData><BlockType>blk</BlockType></addData></pou>" +
+                "<pou name=\"Calc\" pouType=\"function\"><interface><localVars>" +
+                "<variable name=\"A\"><type><INT/></type></variable><variable name=\"B\"><type><INT/></type></variable>" +
+                "</localVars></interface><body><ST>B := A + 1;</ST></body><addData><BlockType>blk</BlockType></addData></pou>" +
+                "</pous></types></project>";
+        }
+
+        static readonly string Small = "<project><types><pous><pou name=\"Small\" pouType=\"functionBlock\"><interface><localVars>" +
+            "<variable name=\"Lamp\"><type><BOOL/></type><addData><variableData/></addData></variable></localVars></interface><body><LD>" +
+            "<leftPowerRail localId=\"0\">" + Pos + Out + "</leftPowerRail>" +
+            "<contact localId=\"1\" height=\"1\">" + Pos + Pin("0") +
+            "<variable>Ghost</variable><addData><InstrInfo InstrID=\"1\"/></addData></contact>" +
+            "<coil localId=\"2\" height=\"1\">" + Pos + Pin("1") +
+            "<variable>Lamp</variable><addData><InstrInfo InstrID=\"13\"/></addData></coil>" +
+            "</LD></body><addData><BlockType>fb</BlockType></addData></pou></pous></types></project>";
+
+        static string Run(string file, params string[] args)
+        {
+            string output;
+            var all = new System.Collections.Generic.List<string> { "-X", file };
+            all.AddRange(args);
+            Assert.Equal(0, Behind.Run(out output, all.ToArray()));
+            return output;
+        }
+
+        [Fact]
+        public void LadderAndStructuredTextPousAreListedWithTheirReadsAndWrites()
+        {
+            string output = Run(Behind.File("analysis-main.xml", Program()), "-xLB", "-xLA", "-xSB", "-xSA", "-rV");
+            Assert.Contains("1 NOCON {2} Start <= (LeftPwrRail)", output);
+            Assert.Contains("1 READ {4} 500", output);
+            Assert.Contains("1 BLOCK {3} TON T1 <= [IN <- {2}] [PT <- {4}]", output);
+            Assert.Contains("1 COIL {5} Motor <= {3}.Q", output);
+            Assert.Contains("2 NOCON {6} Ghost <= (LeftPwrRail)", output);
+            Assert.Contains("** ERR  In POU Main, rung 2, Could not find Ghost as either Ghost, or Main.Ghost", output);
+            Assert.Contains("2 READ {7} Count", output);
+            Assert.Contains("2 BLOCK {8} MOVE_INT <= [EN <- {6}] [IN <- {7}]", output);
+            Assert.Contains("2 WRITE {9} Speed <= {8} Q", output);
+            Assert.Contains("<B> := {A} + 1", output);
+            // The report marks each variable read (column 2) or written (column 3).
+            foreach (string line in new[] { @"Main\.Start +BOOL +-R-", @"Main\.Motor +BOOL +--W", @"Main\.Count +INT +-R-",
+                                             @"Main\.Speed +INT +--W", @"Main\.T1 +TON +-RW", @"Calc\.A +INT +-R-", @"Calc\.B +INT +--W" })
+            {
+                Assert.Matches("(?m)^" + line, output);
+            }
+            Assert.DoesNotContain("Auto-generated", output);
+        }
+
+        [Fact]
+        public void MessageLevelsChooseWhatTheLadderStageShows()
+        {
+            string file = Behind.File("analysis-small.xml", Small);
+            const string err = "** ERR  In POU Small, rung 1, Could not find Ghost";
+            const string warn = "++ Warn In POU Small Interface, Local Variable Lamp is not a member";
+
+            string output = Run(file, "-xLB");
+            Assert.Contains("1 NOCON Ghost", output);
+            Assert.Contains(err, output);
+            Assert.Contains(warn, output);
+            Assert.DoesNotContain("localVars", output);
+
+            output = Run(file);
+            Assert.DoesNotContain("NOCON", output);
+            Assert.Contains(err, output);
+            Assert.Contains(warn, output);
+
+            output = Run(file, "-mNW");
+            Assert.Contains(err, output);
+            Assert.DoesNotContain("Warn", output);
+
+            Assert.Equal(string.Empty, Run(file, "-mQ").Trim());
+
+            output = Run(file, "-mV");
+            Assert.Contains("localVars", output);
+            Assert.Contains("Derived Types", output);
+            Assert.Contains("1 NOCON Ghost", output);
+            Assert.Contains(err, output);
+            Assert.Contains(warn, output);
+        }
+
+        [Fact]
+        public void NameFilterListsOnlyMatchingPous()
+        {
+            string output = Run(Behind.File("analysis-filter.xml", Program()), "-xLB", "-xSB", "-mRN", "^Calc$");
+            Assert.Contains("B := A + 1", output);
+            Assert.DoesNotContain("Main  [", output);
+            Assert.DoesNotContain("NOCON", output);
+            Assert.Contains("Could not find Ghost", output);
+        }
+    }
+}
