@@ -91,7 +91,7 @@ namespace Lanvonor
                 {
                     MsgList.WriteLine(flagSum, MsgElement.Severity.Normal);
                     MsgList.WriteLine(flagSum, MsgElement.Severity.Error, strNull, "In processing files, Failed to process file {0}",
-                                    Path.GetFullPath(name));
+                                    Path.GetFullPath(fileName));
                     return false;
                 }
             }
@@ -231,13 +231,14 @@ namespace Lanvonor
             MsgFlag flagInterface = null;
             MsgFlag flagDerived = null;
             MsgFlag flagMessages = null;
-            // Pous whose name fails the filter still run, but only errors are printed for them.
+            // Pous whose name fails the filter still run, but only errors are printed for them,
+            // and nothing when quiet.
             var flagDenied = new MsgFlag(false)
             {
-                Quiet = false,
-                Error = true,
+                Quiet = flagSummary.Quiet,
+                Error = !flagSummary.Quiet,
                 Normal = false,
-                NoWarn = false
+                NoWarn = true
             };
             if (pou.Body == Pou.BodyType.LadderLogic)
             {

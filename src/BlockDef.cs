@@ -169,9 +169,7 @@ namespace Lanvonor
                     {
                         sb.AppendLine();
                     }
-                    // The formatted line is passed to AppendFormat as a format string, so a brace
-                    // in a name or description makes it throw FormatException.
-                    sb.AppendFormat(string.Format(format, ind, 
+                    sb.Append(string.Format(format, ind, 
                         ParamDef.UnClassify(pd.Class), pd.Name, pd.Type.ToString(), pd.Description));
                     first = true;
                 }

@@ -86,7 +86,7 @@ namespace Lanvonor
                                 // as "4x" would get past it. TryParse is the check that rejects
                                 // it.
                                 if ( isRef && ! int.TryParse(length, out iLength)) good = false;
-                                AccessCriteriaOpt opts = new AccessCriteriaOpt(forcing);
+                                AccessCriteriaOpt opts = new AccessCriteriaOpt(forcing) { Forced = true };
                                 if (!opts.IsValid) good = false;
 
                                 if (good)

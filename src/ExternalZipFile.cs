@@ -19,15 +19,16 @@ namespace Lanvonor
             return false;
         }
         /// <summary>
-        /// Any problem opening the archive or extracting the entry surfaces as an exception, not a
-        /// false return. The stream is left positioned after the data, so callers must seek back to
-        /// the start before reading it.
+        /// Returns false when the archive has no such entry; any problem opening the archive or
+        /// extracting the entry surfaces as an exception. The stream is left positioned after the
+        /// data, so callers must seek back to the start before reading it.
         /// </summary>
         public bool ExtractFile(String zipName, String fileName, MemoryStream stream)
         {
             using (ZipFile zip = ZipFile.Read(zipName))
             {
                 ZipEntry en = zip[fileName];
+                if (en == null) return false;
                 en.Extract(stream);
             }
             return true;

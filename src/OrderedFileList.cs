@@ -101,7 +101,7 @@ internal class OrderedFileList
         Func<string, List<string>> gdp = GetDependencyList;
         // Referenced names with no file are sorted too, then dropped below, so only files that
         // were found end up in the result.
-        var sortedPouList = _pouNames.TSort(gdp).ToList();
+        var sortedPouList = _pouNames.TSort(gdp, StringComparer.OrdinalIgnoreCase).ToList();
 
         var sortedFileList = new List<string>();
         foreach (var pouName in sortedPouList)

@@ -10,14 +10,14 @@ namespace Lanvonor.Extensions
         /// forever, because of the visited set, but the output order within a cycle is then
         /// arbitrary.
         /// </summary>
-        public static IEnumerable<T> TSort<T>(this IEnumerable<T> source, Func<T, IEnumerable<T>> dependencies) 
+        public static IEnumerable<T> TSort<T>(this IEnumerable<T> source, Func<T, IEnumerable<T>> dependencies, IEqualityComparer<T> comparer = null) 
         {
             var sorted = new List<T>();
-            var visited = new HashSet<T>();
+            var visited = new HashSet<T>(comparer);
             foreach (var item in source)
             {
-                // Items are compared by the HashSet's default equality, so equal items are emitted
-                // once.
+                // Items are compared by the given comparer, or the default equality, so equal items
+                // are emitted once.
                 Visit(item, visited, sorted, dependencies);
             }
             return sorted;

@@ -88,7 +88,14 @@ namespace Lanvonor.Instructions
       // start with the block type name.
       //
 
-      Variable blkType = _data.ByName(instanceName);
+      // Tries the instance name as given first, then qualified by the POU name, as
+      // SetAccessInBlock does.
+      string instance = instanceName;
+      Variable blkType = _data.ByName(instance);
+      if (blkType == null) {
+        instance = $"{_pou.Name}.{instanceName}";
+        blkType = _data.ByName(instance);
+      }
 
       if ( blkType != null ) {
 
@@ -115,7 +122,7 @@ namespace Lanvonor.Instructions
 
               // Maps a member of the type onto the same field of this instance, so type-level
               // access is copied to the instance's own variable.
-              string newInstanceName = string.Format("{0}.{1}", instanceName, field);
+              string newInstanceName = string.Format("{0}.{1}", instance, field);
 
               //
               // This is why all this matters
@@ -166,7 +173,7 @@ namespace Lanvonor.Instructions
           // seen so far, not only after the whole list.
           if (!gotY0)
           {
-            string y0 = string.Format("{0}.{1}", instanceName, "Y0");
+            string y0 = string.Format("{0}.{1}", instance, "Y0");
             Variable vY0 = _data.ByName(y0);
 
             if (vY0 != null)

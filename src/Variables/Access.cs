@@ -32,8 +32,8 @@ namespace Lanvonor.Variables
         public bool IsComputedWrite { get; set; }
         public bool IsBlock { get; set; }
         /// <summary>
-        /// IsForced has no AccessType value, so only the copy constructor, Set(Access), Accumulate
-        /// and And ever change it.
+        /// IsForced has no AccessType value; it is set by forced criteria, and by the copy
+        /// constructor, Set(Access), Accumulate and And.
         /// </summary>
         public bool IsForced { get; set; }
 
@@ -179,6 +179,8 @@ namespace Lanvonor.Variables
             {
                 this.IsBlock = true;
             }
+
+            this.IsForced |= accessCriteria.Forced;
         }
 
         public void Set(Access source)

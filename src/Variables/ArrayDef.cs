@@ -16,10 +16,10 @@ namespace Lanvonor.Variables
         /// </summary>
         private static Regex arrayReferenceDigitsOnly = new Regex(@"(?<prefix>.+)\[\s*(?<d1>[0-9]+)(\s*,\s*(?<d2>[0-9]+))?\s*\]|array", RegexOptions.IgnoreCase);
         /// <summary>
-        /// Same pattern, but each dimension may be any run of non-space characters, so names such
-        /// as "Tag2" are captured as references.
+        /// Same pattern, but each dimension may be any run of non-space characters ending at a
+        /// comma, so names such as "Tag2" are captured as references.
         /// </summary>
-        private static Regex arrayReferenceIndirection = new Regex(@"(?<prefix>.+)\[\s*(?<d1>\S+)(\s*,\s*(?<d2>\S+))?\s*\]|array", RegexOptions.IgnoreCase);
+        private static Regex arrayReferenceIndirection = new Regex(@"(?<prefix>.+)\[\s*(?<d1>[^\s,]+)(\s*,\s*(?<d2>\S+))?\s*\]|array", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// The base word of the array (e.g. 'TAG1' from 'TAG1[3]')

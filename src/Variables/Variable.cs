@@ -363,18 +363,19 @@ namespace Lanvonor.Variables
 
             char sep = asCSV ? ',' : ' ';
 
-            // Variable Name -- Special case: Don't trim if not reporting as a CSV file
+            // Variable Name -- Special case: Don't trim if not reporting as a CSV file. In CSV it is
+            // quoted like the description, so the comma of "Grid[0, 0]" does not split the row.
             if (columns.Name)
             {
                 if (needSep) sb.Append(sep);
-                sb.Append(this.Name.Value.PadRight(asCSV ? 0 : colWidths.Name));
+                sb.Append(asCSV ? "\"" + this.Name.Value.Replace("\"", "\"\"") + "\"" : this.Name.Value.PadRight(colWidths.Name));
                 needSep = true;
             }
-            // Variable data type -- Special case: Don't trim if not reporting as a CSV file
+            // Variable data type -- Special case: Don't trim if not reporting as a CSV file; quoted in CSV
             if (columns.DataType)
             {
                 if (needSep) sb.Append(sep);
-                sb.Append(this.DataType.FullType.PadRight(asCSV ? 0 : colWidths.DataType));
+                sb.Append(asCSV ? "\"" + this.DataType.FullType.Replace("\"", "\"\"") + "\"" : this.DataType.FullType.PadRight(colWidths.DataType));
                 needSep = true;
             }
             // Variable Address value -- Special case: Don't trim if not doing a CSV report

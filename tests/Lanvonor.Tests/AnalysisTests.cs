@@ -53,6 +53,37 @@ namespace Lanvonor.Tests
             "<variable>Lamp</variable><addData><InstrInfo InstrID=\"13\"/></addData></coil>" +
             "</LD></body><addData><BlockType>fb</BlockType></addData></pou></pous></types></project>";
 
+        /// <summary>
+        /// A function block called from ladder on an instance declared in the POU, a structured
+        /// text call with an output binding, and a ladder read of a two-dimensional array element.
+        /// </summary>
+        static readonly string Calls = "<project><types><pous>" +
+            "<pou name=\"PumpFB\" pouType=\"functionBlock\"><interface><inputVars><variable name=\"Run\"><type><BOOL/></type></variable></inputVars>" +
+            "<outputVars><variable name=\"Running\"><type><BOOL/></type></variable></outputVars></interface>" +
+            "<body><ST>Running := Run;</ST></body><addData><BlockType>fb</BlockType></addData></pou>" +
+            "<pou name=\"MainProg\" pouType=\"function\"><interface><localVars>" +
+            "<variable name=\"Grid\" address=\"%R100\"><type><array><dimension lower=\"0\" upper=\"3\"/><dimension lower=\"0\" upper=\"2\"/><INT/></array></type><addData/></variable>" +
+            "<variable name=\"Out1\"><type><INT/></type></variable><variable name=\"Go\"><type><BOOL/></type></variable>" +
+            "<variable name=\"Lamp\"><type><BOOL/></type></variable><variable name=\"Pump1\"><type><derived name=\"PumpFB\"/></type></variable>" +
+            "</localVars></interface><body><LD>" +
+            "<leftPowerRail localId=\"0\">" + Pos + Out + "</leftPowerRail>" +
+            "<inVariable localId=\"7\" height=\"1\" width=\"1\">" + Pos + Out + "<expression>Grid[2,1]</expression><addData><VarInfo Flags=\"0\"/></addData></inVariable>" +
+            "<block localId=\"8\" height=\"2\" width=\"2\" typeName=\"MOVE_INT\">" + Pos + "<inputVariables>" +
+            "<variable formalParameter=\"EN\">" + Pin("0") + "</variable><variable formalParameter=\"IN\">" + Pin("7") + "</variable></inputVariables>" +
+            "<outputVariables><variable formalParameter=\"Q\">" + Out + "</variable></outputVariables><addData><InstrInfo InstrID=\"200\"/></addData></block>" +
+            "<outVariable localId=\"9\" height=\"1\" width=\"1\">" + Pos + Pin("8", "Q") + "<expression>Out1</expression><addData><VarInfo Flags=\"0\"/></addData></outVariable>" +
+            "<contact localId=\"10\" height=\"1\" width=\"1\">" + Pos + Pin("0") + Out + "<variable>Go</variable><addData><InstrInfo InstrID=\"1\"/></addData></contact>" +
+            "<block localId=\"11\" height=\"2\" width=\"2\" typeName=\"PumpFB\" instanceName=\"Pump1\">" + Pos + "<inputVariables>" +
+            "<variable formalParameter=\"EN\">" + Pin("10") + "</variable><variable formalParameter=\"Run\">" + Pin("10") + "</variable></inputVariables>" +
+            "<outputVariables><variable formalParameter=\"Running\">" + Out + "</variable></outputVariables><addData><InstrInfo InstrID=\"300\"/></addData></block>" +
+            "<coil localId=\"12\" height=\"1\" width=\"1\">" + Pos + Pin("11", "Running") + "<variable>Lamp</variable><addData><InstrInfo InstrID=\"13\"/></addData></coil>" +
+            "</LD></body><addData><BlockType>blk</BlockType></addData></pou>" +
+            "<pou name=\"StProg\" pouType=\"function\"><interface><localVars>" +
+            "<variable name=\"Flag\"><type><BOOL/></type></variable><variable name=\"Lamp\"><type><BOOL/></type></variable>" +
+            "<variable name=\"Pump2\"><type><derived name=\"PumpFB\"/></type></variable>" +
+            "</localVars></interface><body><ST>Pump2(Run := Flag, Running => Lamp);</ST></body><addData><BlockType>blk</BlockType></addData></pou>" +
+            "</pous></types></project>";
+
         static string Run(string file, params string[] args)
         {
             string output;
@@ -109,6 +140,12 @@ namespace Lanvonor.Tests
 
             Assert.Equal(string.Empty, Run(file, "-mQ").Trim());
 
+            // A POU left out by -mRN shows only its errors, and nothing when quiet.
+            output = Run(file, "-mRN", "^Main");
+            Assert.Contains(err, output);
+            Assert.DoesNotContain("Warn", output);
+            Assert.Equal(string.Empty, Run(file, "-mRN", "^Main", "-mQ").Trim());
+
             output = Run(file, "-mV");
             Assert.Contains("localVars", output);
             Assert.Contains("Derived Types", output);
@@ -125,6 +162,42 @@ namespace Lanvonor.Tests
             Assert.DoesNotContain("Main  [", output);
             Assert.DoesNotContain("NOCON", output);
             Assert.Contains("Could not find Ghost", output);
+        }
+
+        [Fact]
+        public void BlockCallsBindingsAndTwoDimensionalArraysFromABareFileName()
+        {
+            Behind.File("analysis-calls.xml", Calls);
+            string folder = System.IO.Directory.GetCurrentDirectory();
+            System.IO.Directory.SetCurrentDirectory(Behind.Dir);
+            string output;
+            try
+            {
+                output = Run("analysis-calls.xml", "-xSB", "-rV");
+            }
+            finally
+            {
+                System.IO.Directory.SetCurrentDirectory(folder);
+            }
+            // Row by row: Grid[i,j] lies j + i * 2 registers on from %R100.
+            Assert.Matches(@"MainProg\.Grid\[1, 0\] +INT +%R00102 -------", output);
+            Assert.Matches(@"MainProg\.Grid\[2, 1\] +INT +%R00105 -R-----", output);
+            Assert.Matches(@"MainProg\.Pump1\.Running +BOOL +-RW----", output);
+            Assert.Matches(@"MainProg\.Pump1\.Y0 +BOOL +--W----", output);
+            Assert.Contains("Pump2 ( Run := Flag , Running => Lamp )", output);
+            Assert.Matches(@"StProg\.Flag +BOOL +-R-----", output);
+            Assert.Matches(@"StProg\.Lamp +BOOL +--W----", output);
+            Assert.DoesNotContain("Auto-generated", output);
+        }
+
+        [Fact]
+        public void AnUnknownPouTypeFailsItsFileNamedByItsOwnPath()
+        {
+            string file = Behind.File("analysis-unknown.xml", "<project><types><pous><pou name=\"P\" pouType=\"program\"/></pous></types></project>");
+            string output;
+            Assert.Equal(-3, Behind.Run(out output, "-X", file));
+            Assert.Contains("encountered POU named P of unknown type: program", output);
+            Assert.Contains("Failed to process file " + file, output);
         }
     }
 }

@@ -62,17 +62,33 @@ namespace Lanvonor.Tests
             string egd = Zip("t3-egd.egd", "EGD.xml", "<EGDExchanges>"
                 + "<Exchange SendType=\"Always\" ModeType=\"Consumed\"><Name>FromPeer</Name><ProducerID>10.0.0.2</ProducerID><TransferDefinition><IOTransferTable>"
                 + "<VariableOrBlockDefinition DataType=\"INT\"><Name>%R</Name><Address>00020</Address><LengthInUnits>1</LengthInUnits><DisplayVarName>Speed</DisplayVarName><VarDataType>INT</VarDataType></VariableOrBlockDefinition>"
+                + "<VariableOrBlockDefinition DataType=\"REAL\"><Name>%R</Name><Address>00400</Address><LengthInUnits>4</LengthInUnits><DisplayVarName>Gains</DisplayVarName><VarDataType>REAL</VarDataType><ArraySize>2</ArraySize></VariableOrBlockDefinition>"
                 + "</IOTransferTable></TransferDefinition></Exchange>"
                 + "<Exchange SendType=\"Always\" ModeType=\"Produced\"><Name>ToPeer</Name><Destination>10.0.0.3</Destination><TransferDefinition><IOTransferTable>"
                 + "<VariableOrBlockDefinition DataType=\"WORD\"><Name>%R</Name><Address>00010</Address><LengthInUnits>2</LengthInUnits></VariableOrBlockDefinition>"
                 + "</IOTransferTable></TransferDefinition></Exchange></EGDExchanges>");
             string output;
             Assert.Equal(0, Behind.Run(out output, "-E", egd, "-eM", "-rV"));
+            Assert.DoesNotContain("overlaps", output);
             Assert.Contains("FromPeer [ Consumed <= 10.0.0.2 ]", output);
             Assert.Contains("ToPeer [ Produced => 10.0.0.3 ]", output);
             Assert.Matches(@"Speed +INT +%R00020 I------ ", output);
-            Assert.Matches(@"R00010 +WORD %R00010 ------Q ", output);
-            Assert.Matches(@"R00011 +WORD %R00011 ------Q ", output);
+            Assert.Matches(@"R00010 +WORD +%R00010 ------Q ", output);
+            Assert.Matches(@"R00011 +WORD +%R00011 ------Q ", output);
+            // Each REAL element takes two registers.
+            Assert.Matches(@"Gains\[1\] +REAL +%R00402 I------ ", output);
+        }
+
+        [Fact]
+        public void AZipWithoutItsEntryFailsToRead()
+        {
+            string output;
+            string egd = Zip("t3-noentry.egd", "Other.xml", "<x/>");
+            Assert.Equal(-8, Behind.Run(out output, "-E", egd));
+            Assert.Contains("Failed to read the EGD Configuration file " + egd, output);
+            string hwc = Zip("t3-noentry.hwc", "Other.xml", "<x/>");
+            Assert.Equal(-9, Behind.Run(out output, "-H", hwc));
+            Assert.Contains("Failed to read the Hardware Configuration file " + hwc, output);
         }
     }
 }

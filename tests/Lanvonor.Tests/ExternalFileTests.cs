@@ -41,14 +41,14 @@ namespace Lanvonor.Tests
         }
 
         /// <summary>
-        /// IN1 of the custom block is defined as WORD[3], so reading the preloaded INT Speed
-        /// through it reads three registers from %R00100.
+        /// IN1 of the custom block is defined as WORD[2,3], so reading the preloaded INT Speed
+        /// through it reads six registers from %R00100.
         /// </summary>
         [Fact]
         public void InterfaceFileSizesACustomBlockParameter()
         {
             string pre = Preload("t4-ifpre.xml", "Speed", "INT", "%R00100");
-            string def = Behind.File("t4-if.txt", "MyFB\n    I IN1 WORD[3] three words\n    I BAD FOO\n");
+            string def = Behind.File("t4-if.txt", "MyFB\n    I IN1 WORD[2,3] six words\n    I RAW INT raw counts {0..4095}\n    I BAD FOO\n");
             string prog = Behind.File("t4-if.xml", "<project><types><pous><pou name=\"Main\" pouType=\"function\"><addData><BlockType>blk</BlockType></addData><body><LD>"
                 + "<leftPowerRail localId=\"1\" height=\"1\" width=\"1\"><position x=\"0\" y=\"0\"/></leftPowerRail>"
                 + "<inVariable localId=\"2\" height=\"1\" width=\"1\"><position x=\"1\" y=\"1\"/><addData><VarInfo Flags=\"0\"/></addData><expression>Speed</expression></inVariable>"
@@ -56,12 +56,13 @@ namespace Lanvonor.Tests
                 + "<inputVariables>" + In("EN", 1) + In("IN1", 2) + "</inputVariables></block></LD></body></pou></pous></types></project>");
             string output;
             Assert.Equal(0, Behind.Run(out output, "-P", pre, "-I", def, "-iM", "-X", prog, "-rV"));
-            Assert.Matches(@"I\s+IN1\s+WORD\[3\]\s+three words", output);
+            Assert.Matches(@"I\s+IN1\s+WORD\[2\]\[3\]\s+six words", output);
+            Assert.Matches(@"I\s+RAW\s+INT\s+raw counts \{0\.\.4095\}", output);
             Assert.Contains("Block MyFB: Invalid parameter definition: I BAD FOO", output);
             Assert.Matches(@"Speed\s+INT\s+%R00100\s+-R-----\s+d", output);
             Assert.Matches(@"R00101\s+INT\s+%R00101\s+-R-----", output);
-            Assert.Matches(@"R00102\s+INT\s+%R00102\s+-R-----", output);
-            Assert.DoesNotContain("R00103", output);
+            Assert.Matches(@"R00105\s+INT\s+%R00105\s+-R-----", output);
+            Assert.DoesNotContain("R00106", output);
         }
 
         [Fact]
@@ -75,6 +76,11 @@ namespace Lanvonor.Tests
             Assert.Matches(@"A\s+INT\s+%R00200\s+-----B-", output);
             Assert.Matches(@"B\s+INT\s+%R00201\s+-----B-", output);
             Assert.Matches(@"C\s+INT\s+%R00202\s+-------", output);
+            // The variables the force file reached are flagged forced.
+            Assert.Equal(0, Behind.Run(out output, "-P", pre, "-V", force, "-rV", "-rCS", "NV"));
+            Assert.Matches(@"Speed\s+PGEV--PF", output);
+            Assert.Matches(@"B\s+PGEV--PF", output);
+            Assert.Matches(@"C\s+PGEV--P-", output);
         }
 
         [Fact]

@@ -31,7 +31,7 @@ Speed := 10;</ST></body>
 </pou></pous></types></project>";
 
         const string CsvHead = "Name,DataType,Address,IsInputScan,IsRead,IsWrite,IsComputedRead,IsComputedWrite,IsBlock,IsOutputScan,Description";
-        const string CsvMotor = "Motor,BOOL,%Q00001,,,W,,,,Q,\"Motor run\"";
+        const string CsvMotor = "\"Motor\",\"BOOL\",%Q00001,,,W,,,,Q,\"Motor run\"";
 
         static string ProgFile { get { return Behind.File("t2-report-prog.xml", Prog); } }
 
@@ -92,6 +92,11 @@ Speed := 10;</ST></body>
             Assert.Contains("Name Column", output);
             Assert.Contains("The description associated with the variable.", output);
             Assert.DoesNotContain("Access Criteria Columns", output);
+
+            // The Description rule is never shorter than its title.
+            Assert.Equal(0, Report(out output, "-rCS", "NE", "-fRN", "^Motor", "-rM"));
+            Assert.Contains("\nName  Description\n----- -----------\nMotor Motor run\n", output);
+            Assert.Contains("Directed to console", output);
         }
 
         [Fact]
@@ -101,7 +106,7 @@ Speed := 10;</ST></body>
             File.Delete(file);
             string output;
             Assert.Equal(0, Report(out output, "-rC", "-rD", Behind.Dir, "-rF", "t2-report.csv", "-fRN", "^M"));
-            Assert.Equal(new[] { CsvHead, "Main.Count,INT,,,,,,,,,\"Local counter\"", CsvMotor }, File.ReadAllLines(file));
+            Assert.Equal(new[] { CsvHead, "\"Main.Count\",\"INT\",,,,,,,,,\"Local counter\"", CsvMotor }, File.ReadAllLines(file));
             Assert.DoesNotContain("Motor", output);
         }
 

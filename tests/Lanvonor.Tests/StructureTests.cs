@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Lanvonor.Tests
@@ -59,13 +60,15 @@ namespace Lanvonor.Tests
         [Fact]
         public void FileOrderPutsAReferencedPouFileFirst()
         {
-            Program("t5_fo_a.xml", Pou("Alpha", "ST", "p := 1;", addData: "<PouReference>Beta</PouReference>"));
+            Program("t5_fo_a.xml", Pou("Alpha", "ST", "p := 1;", addData: "<PouReference>BETA</PouReference>"));
             Program("t5_fo_b.xml", Pou("Beta", "ST", "q := 1;"));
 
             string output = Run(0, "-X", Path.Combine(Behind.Dir, "t5_fo_*.xml"), "-xFO", "-xSB");
             int sorted = output.IndexOf("Files sorted from least to most dependent");
             Assert.True(sorted >= 0);
             Assert.True(output.IndexOf("t5_fo_b.xml", sorted) < output.IndexOf("t5_fo_a.xml", sorted));
+            // POU names compare without case, so Beta is listed once.
+            Assert.Equal(1, Regex.Matches(output.Substring(sorted), "t5_fo_b.xml").Count);
             // The analysis follows the same order.
             Assert.True(output.IndexOf("Beta  [") < output.IndexOf("Alpha  ["));
         }

@@ -555,9 +555,9 @@ namespace Lanvonor.Analysis.Sections
           for (var j = 0; j < childType.Dim2; ++j)
           {
             var arrayName = sChild.Name.GetOffset(new int?(i), new int?(j));
-            // Row-major offset uses Dim1 + 1 as the row stride, for example i = 1, j = 2 with Dim1
-            // = 3 gives offset 6 elements.
-            var arrayAddr = hasRegisters ? sChild.Address.GetOffset(j + i * (childType.Dim1 + 1), size) : null;
+            // Row-major offset uses Dim2 as the row stride, for example i = 1, j = 2 with Dim2
+            // = 3 gives offset 5 elements.
+            var arrayAddr = hasRegisters ? sChild.Address.GetOffset(j + i * childType.Dim2, size) : null;
             var arrayComment = childComments != null ? childComments.Comment(i, j) : null;
 
             var ach = UpdateChild(arrayName, arrayAddr, indexType, arrayComment, variableClass, messages);

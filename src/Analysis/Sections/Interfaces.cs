@@ -382,11 +382,10 @@ namespace Lanvonor.Analysis.Sections
                     for (int j = 0; j < varrType.Dim2; j++)
                     {
                         memberSummary.Name = varrVar.Name.GetOffset(i, j);
-                        // The flat offset is j + i * (Dim1 + 1), so the row stride comes from the
-                        // first dimension's count plus one, not from Dim2. With Dim1 = 2 and Dim2
+                        // The flat offset is j + i * Dim2, row by row. With Dim1 = 2 and Dim2
                         // = 3, element (1,2) maps to offset 2 + 1 * 3 = 5, and element (0,2) to
                         // offset 2. Each offset is then scaled by varrELSizeInBits.
-                        memberSummary.Address = useAddressOffsets ? varrVar.Address.GetOffset(j + (i * (varrType.Dim1 + 1)), varrELSizeInBits) : string.Empty;
+                        memberSummary.Address = useAddressOffsets ? varrVar.Address.GetOffset(j + (i * varrType.Dim2), varrELSizeInBits) : string.Empty;
                         memberSummary.Documentation = varrComments.Comment(i, j);
                         if (GeneralVar(indent, memberSummary) == null) { return false; }
                     }

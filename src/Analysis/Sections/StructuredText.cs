@@ -28,10 +28,10 @@ namespace Lanvonor.Analysis.Sections
         private Regex _leftRightTokens = new Regex(":=");
         /// <summary>
         /// Splits on operators and spaces and keeps them as tokens because the pattern has a
-        /// capture group. Single characters come first in the alternation, so "&lt;=" splits as
-        /// "&lt;" and "=".
+        /// capture group. The two-character operators come first in the alternation, so "&lt;="
+        /// stays one token.
         /// </summary>
-        private Regex _structTextTokenize = new Regex("([\\+\\-\\*\\(\\)\\^\\/\\<\\>\\&\\=\\,\\ ]|\\*\\*|\\<\\=|\\>\\=|\\!\\=|:=|\\=\\>)");
+        private Regex _structTextTokenize = new Regex("(\\*\\*|\\<\\=|\\>\\=|\\!\\=|:=|\\=\\>|[\\+\\-\\*\\(\\)\\^\\/\\<\\>\\&\\=\\,\\ ])");
         /// <summary>
         /// Lower-case keywords and operators; callers lower-case each token before looking it up
         /// here.
@@ -284,9 +284,9 @@ namespace Lanvonor.Analysis.Sections
                             }
 
                             // DUT in/out var names should not be evaluated
-                            if (tokenIndex < tokenList.Length - 1)
+                            string lookahead = tokenList.Skip(tokenIndex + 1).FirstOrDefault(t => t.Trim().Length > 0);
+                            if (lookahead != null)
                             {
-                                string lookahead = tokenList[tokenIndex + 1];
                                 bool inOut = _paramInOut.IsMatch(lookahead);
                                 if (inOut)
                                 {

@@ -102,6 +102,14 @@ namespace Lanvonor.Reporting.Access
             get;
             set;
         }
+        /// <summary>
+        /// Criteria read from a force file; every variable they are applied to is marked forced.
+        /// </summary>
+        public bool Forced
+        {
+            get;
+            set;
+        }
 
         /// <summary>
         /// Starts every kind at Ignore and the object as valid, so the parsers can detect a

@@ -19,7 +19,7 @@ namespace Lanvonor.Reporting.Access
             this.Name = "Name".Length;
             this.DataType = "Type".Length;
             this.Address = "Address".Length;
-            this.Description = "Comment".Length;
+            this.Description = "Description".Length;
         }
 
         public ColumnWidths(IEnumerable<V.Variable> varList)

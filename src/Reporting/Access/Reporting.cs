@@ -90,7 +90,7 @@ namespace Lanvonor.Reporting.Access
         else
           {
           // This is direct to console
-          messages.Add(MsgElement.Severity.Normal, "{0}Directed to console", summaryIndent);
+          messages.Add(MsgElement.Severity.Normal, string.Format("{0}Directed to console", summaryIndent));
           result &= VarReport(data, files, report, iIndent, messages, flag);
           Console.Out.Flush();
           // Restoring here is harmless for console reports and keeps both branches leaving

@@ -79,6 +79,8 @@ namespace Lanvonor.Program.CommandLine.Definition.SummaryFlags
                 try
                 {
                     pathOnly = System.IO.Path.GetDirectoryName(path);
+                    // A bare file name lies in the current folder, as ExternalFiles.List takes it.
+                    if (pathOnly == string.Empty) pathOnly = System.IO.Directory.GetCurrentDirectory();
                 }
                 catch (ArgumentException)
                 {
