@@ -88,7 +88,7 @@ namespace Lanvonor
                                     MsgList.WriteLine(flag, MsgElement.Severity.Error, errSource, "In Function Block Interface Definition {0},  Function Block name {1} has been repeated.  Skipping the repeated block.", Path.GetFileName(fileName), blockName);
                                 }
                             }
-                            else if ( ! blockNameRepeat)
+                            else if ( ! blockNameRepeat && block != null)
                             {
                                 // Otherwise use an RE to check the parameter.
                                 // This has to find a defined class, a name and a type.  It leaves all remaining stuff in the Description.

@@ -58,7 +58,7 @@ namespace Lanvonor
                 return false;
             }
             // The source folder shown in the heading is taken from the first file only.
-            String source = files.Count > 0 ? Path.GetFullPath(Path.GetDirectoryName(files[0])) : String.Empty;
+            String source = files.Count > 0 ? Path.GetDirectoryName(Path.GetFullPath(files[0])) : String.Empty;
             if (!this.GroupHeading(files.Count, verbString, source, flag))
             {
                 return false;
@@ -169,7 +169,7 @@ namespace Lanvonor
                 catch (Exception ex)
                 {
                     String msg = null;
-                    msg = String.Format("Failed to process the EGD Exchange", ex.InnerException);
+                    msg = String.Format("Failed to process the EGD Exchange, {0}", ex.Message);
                     this.FailedToProcess(func, msg, flag);
                     return false;
                 }

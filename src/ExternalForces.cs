@@ -64,7 +64,7 @@ namespace Lanvonor
                         while ((line = reader.ReadLine()) != null)
                         {
                             // Collect values for a cell definition
-                            MatchCollection matches = Regex.Matches(line, @"^\s*(?<forces>\S+)\s*(?<reference>\S+)\s*(?<length>\S*)\s*$");
+                            MatchCollection matches = Regex.Matches(line, @"^\s*(?<forces>\S+)\s+(?<reference>\S+)\s*(?<length>\S*)\s*$");
 
                             // If we found something.
                             if (matches.Count == 1)

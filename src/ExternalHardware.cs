@@ -176,7 +176,7 @@ namespace Lanvonor {
 						if (conn.Module != null && conn.Module.CatalogNumber != SBADummy) {
 							slotStr = string.Format("{0}{1}.{2}", slotPrefix, slotNumCtr, connCtr);
 							SlotListing(8, string.Format("{0}.{1}", rackNum, slotStr), conn.Module.CatalogNumber, false, msgFlag, false);
-							if (!ProcessModule(data, rackNum, slotNumCtr, string.Format("{0}.{1}", rackNum, connCtr), ModuleType.Networked, conn.Module, ModuleClass.Conn, 4)) {
+							if (!ProcessModule(data, rackNum, slotNumCtr, string.Format("{0}.{1}.{2}", rackNum, slotNumCtr, connCtr), ModuleType.Networked, conn.Module, ModuleClass.Conn, 4)) {
 								if (msgFlag.Error) Console.Out.Flush();
 								return false;
 							}

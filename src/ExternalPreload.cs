@@ -28,7 +28,7 @@ internal class ExternalPreload : ExternalFiles
 
         // Reads files[0], so an empty file list throws here rather than returning false; the
         // heading's directory comes from the first file only.
-        if (!GroupHeading(files.Count, "Preload Variables", Path.GetFullPath(Path.GetDirectoryName(files[0])), flag))
+        if (!GroupHeading(files.Count, "Preload Variables", Path.GetDirectoryName(Path.GetFullPath(files[0])), flag))
         {
             return false;
         }

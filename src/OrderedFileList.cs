@@ -137,12 +137,11 @@ internal class OrderedFileList
             return null;
         }
 
-        // Prints the directory of the first file once for each input path, not the directory of
-        // each path.
+        // Prints the directory of each input path.
         foreach (string path in paths)
         {
             MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, "File path: {0}", 
-                Path.GetDirectoryName(Path.GetFullPath(fileList[0])));
+                Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path), ".")));
 
         }
         return ProcessFiles(fileList, tag, flag);
@@ -173,9 +172,16 @@ internal class OrderedFileList
         string pouName = null;
 
         XDocument xDoc;
-        using (var reader = XmlReader.Create(fileName, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
+        try
         {
-            xDoc = XDocument.Load(reader);
+            using (var reader = XmlReader.Create(fileName, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
+            {
+                xDoc = XDocument.Load(reader);
+            }
+        }
+        catch (XmlException)
+        {
+            return null;
         }
         
         // Returns null when there is no pou element; when there are several, only the first one's
@@ -187,7 +193,7 @@ internal class OrderedFileList
         }
 
         // Extract the pou name from the attribute
-        pouName = childList.First().Attribute("name").Value.ToString();
+        pouName = childList.First().Attribute("name")?.Value.ToString();
 
         var elementsInNamespace2 = xDoc.Descendants("PouReference");
         foreach (var elem in elementsInNamespace2)

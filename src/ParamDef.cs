@@ -93,7 +93,7 @@ namespace Lanvonor
                     return null;
             }
 
-            return new SizedData(_name, _type.Base, sz);
+            return new SizedData(_name, _baseType, sz);
         }
 
         public override string ToString()

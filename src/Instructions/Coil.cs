@@ -45,9 +45,9 @@ namespace Lanvonor.Instructions
             base(instr, data, pou, annotateID)
         {
             Type cType;
-            // TryParse on the numeric string accepts any number defined in Type, so an id of 17
-            // gives SETCOIL; any other id throws.
-            if(!Enum.TryParse(instrInfo.instrId.ToString(), true, out cType))
+            // TryParse on the numeric string accepts any number, so the id must also be defined in
+            // Type: an id of 17 gives SETCOIL; any other id throws.
+            if(!Enum.TryParse(instrInfo.instrId.ToString(), true, out cType) || !Enum.IsDefined(typeof(Type), cType))
             {
                 throw new System.ArgumentException($"Contact(XElement instr) instrId {instrInfo.instrId} is not a valid coil");
             }

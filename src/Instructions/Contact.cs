@@ -56,9 +56,8 @@ namespace Lanvonor.Instructions
 			: base(instr, data, pou, annotateID)
 		{
 			Type tipo;
-			// Enum.TryParse also accepts any integer string, so an undefined ID would pass this
-			// check unless it is filtered upstream.
-			if (!Enum.TryParse<Type>(instrInfo.instrId.ToString(), true, out tipo))
+			// Enum.TryParse also accepts any integer string, so the ID must also be defined in Type.
+			if (!Enum.TryParse<Type>(instrInfo.instrId.ToString(), true, out tipo) || !Enum.IsDefined(typeof(Type), tipo))
 			{
 				throw new ArgumentException("Contact(XElement instr) instrId " + instrInfo.instrId + " is not a valid contact");
 			}

@@ -99,9 +99,9 @@ namespace Lanvonor.Instructions
 
       if ( blkType != null ) {
 
-        // Selects every variable whose name matches the block's base type followed by dots, so
+        // Selects every variable whose name starts with the block's base type and a dot, so
         // each declared member of the type is visited.
-        List<Variable> vars = _data.ByNameRegex(string.Format(@"{0}\.*", blkType.DataType.BaseType));
+        List<Variable> vars = _data.ByNameRegex(string.Format(@"^{0}\..*$", blkType.DataType.BaseType));
 
         bool gotY0 = false;
 
@@ -152,7 +152,7 @@ namespace Lanvonor.Instructions
                       if ( connectionsOut[field].backIDs == null ) {
                         Console.WriteLine("*&*&*&*& OOOPS");
                       }
-                      tmpVar.Access.IsRead = connectionsOut[field].backIDs.Count > 0;
+                      tmpVar.Access.IsRead = connectionsOut[field].backIDs != null && connectionsOut[field].backIDs.Count > 0;
                     }
                     else { 
                       // An output with no outgoing connection is never read by the rung.

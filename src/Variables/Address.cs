@@ -546,6 +546,8 @@ namespace Lanvonor.Variables {
                             b = false;
                         }
                     }
+                    else
+                        this._bit = null;
 
                     // Prime basic properties
                     this._name = matches[0].Groups["name"].ToString().ToUpper();   // nominal case is "%SA"!

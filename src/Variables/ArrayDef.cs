@@ -12,7 +12,7 @@ namespace Lanvonor.Variables
     {
         /// <summary>
         /// The "|array" alternative matches any text containing "array" in any case. Such text
-        /// gives no prefix and no d1, so Base ends up empty and IsArray stays false.
+        /// gives no d1, so it becomes the base as it stands.
         /// </summary>
         private static Regex arrayReferenceDigitsOnly = new Regex(@"(?<prefix>.+)\[\s*(?<d1>[0-9]+)(\s*,\s*(?<d2>[0-9]+))?\s*\]|array", RegexOptions.IgnoreCase);
         /// <summary>
@@ -83,7 +83,7 @@ namespace Lanvonor.Variables
             // withIndirection false, "TAG[X]" does not match at all and the whole string becomes
             // the base.
             var match = withIndirection ? arrayReferenceIndirection.Match(value) : arrayReferenceDigitsOnly.Match(value);
-            if (match.Success)
+            if (match.Success && match.Groups["d1"].Success)
             {
                 _base = match.Groups["prefix"].Value.ToString();
                 var d1 = match.Groups["d1"];

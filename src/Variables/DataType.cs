@@ -147,7 +147,7 @@ namespace Lanvonor.Variables
             }
             Name = name.Value.ToString();
 
-            var dataTypeEl = varEl.Element(XMLNames.Type_El).Elements().FirstOrDefault();
+            var dataTypeEl = varEl.Element(XMLNames.Type_El)?.Elements().FirstOrDefault();
             if (dataTypeEl == null)
             {
                 return;
@@ -221,14 +221,14 @@ namespace Lanvonor.Variables
                 }
 
                 {
-                    // allOk is computed but never decides the outcome. Malformed bounds still
-                    // reach IsValid = true, with -1 as the dimension.
+                    // Malformed bounds, or other than one or two dimensions, leave IsValid false.
                     bool allOk = true;
                     allOk &= ((idxs.Count == 1) || (idxs.Count == 2));
                     foreach (bool b in iRef) { allOk &= b; }
                     foreach (bool b in dRef) { allOk &= b; }
                     foreach (int i in idxs) { allOk &= (i >= 0); }
                     foreach (int i in dirIdxs) { allOk &= (i >= 0); }
+                    if (!allOk) return;
 
                     // Build member values
                     if (dirIdxs.Count > 0)
@@ -358,8 +358,8 @@ namespace Lanvonor.Variables
             IsArray = clone.IsArray;
             IsDerived = clone.IsDerived;
             ProcessedDerived = clone.ProcessedDerived;
-            TClass = clone.TClass;
             UDTSize = clone.UDTSize;
+            TClass = clone.TClass;
             IsValid = clone.IsValid;
         }
 

@@ -23,9 +23,10 @@ namespace Lanvonor.Variables {
 
         /// <summary>
         /// The greedy prefix binds to the last bracket pair. In "a[1].b[2]" the prefix is "a[1].b"
-        /// and d1 is 2. Spaces around the indices and the comma are allowed.
+        /// and d1 is 2; in "a[1].b" the suffix ".b" is kept. Spaces around the indices and the
+        /// comma are allowed.
         /// </summary>
-        private static Regex arrayIndex = new Regex(@"(?<prefix>.+)\[\s*(?<d1>[0-9]+)(\s*,\s*(?<d2>[0-9]+))?\s*\]", RegexOptions.IgnoreCase);
+        private static Regex arrayIndex = new Regex(@"(?<prefix>.+)\[\s*(?<d1>[0-9]+)(\s*,\s*(?<d2>[0-9]+))?\s*\](?<suffix>[^\[\]]*)$", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Matches only a bit reference at the very end of the name.
@@ -151,7 +152,7 @@ namespace Lanvonor.Variables {
                     if (Int32.TryParse(d2_s, out value))
                         d2_s = value.ToString();
 
-                    result = Name.ArrayFormat(prefix, d1_s, d2_s);
+                    result = Name.ArrayFormat(prefix, d1_s, d2_s) + match.Groups["suffix"].Value;
                 }
                 else
                     result = name;

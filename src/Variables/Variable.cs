@@ -300,7 +300,7 @@ namespace Lanvonor.Variables
             {
                 width = 32;
                 int nameWidth = this.Name.Value.Length;
-                if (nameWidth > 81)
+                if (nameWidth > 65)
                     width = 96;
                 else
                     if (nameWidth > 49)

@@ -190,6 +190,92 @@ namespace Lanvonor.Tests
             Assert.DoesNotContain("Auto-generated", output);
         }
 
+        static string Fb(string name, string body, string locals = "")
+        {
+            return "<pou name=\"" + name + "\" pouType=\"functionBlock\"><interface><inputVars><variable name=\"IN\"><type><BOOL/></type></variable></inputVars>" +
+                "<outputVars><variable name=\"Q\"><type><BOOL/></type></variable></outputVars>" + locals + "</interface>" +
+                "<body><ST>" + body + "</ST></body><addData><BlockType>fb</BlockType></addData></pou>";
+        }
+
+        static string Contact(int id, int from, string name)
+        {
+            return $"<contact localId=\"{id}\" height=\"1\" width=\"1\">{Pos}{Pin(from.ToString())}{Out}<variable>{name}</variable><addData><InstrInfo InstrID=\"1\"/></addData></contact>";
+        }
+
+        /// <summary>
+        /// The rungs' instructions are not in rung order: the block takes rung 1 from contact 1
+        /// after rung 2 was handed out, and passes rung 1 back to contact 6. The block of type
+        /// Valve takes no access from BigValve, whose name holds Valve. A function block local
+        /// needs no addData.
+        /// </summary>
+        [Fact]
+        public void RungsOutOfOrderAndACustomBlockOfAContainedName()
+        {
+            string xml = "<project><types><pous>" + Fb("Valve", "Q := 1;", "<localVars><variable name=\"Tmp\"><type><BOOL/></type></variable></localVars>") +
+                Fb("BigValve", "Q := IN;") +
+                "<pou name=\"Main\" pouType=\"function\"><interface><localVars>" +
+                "<variable name=\"V1\"><type><derived name=\"Valve\"/></type></variable>" +
+                "</localVars></interface><body><LD>" +
+                "<leftPowerRail localId=\"0\">" + Pos + Out + "</leftPowerRail>" +
+                Contact(1, 0, "A") + Contact(3, 0, "B") +
+                "<coil localId=\"4\" height=\"1\" width=\"1\">" + Pos + Pin("3") + "<variable>Y</variable><addData><InstrInfo InstrID=\"13\"/></addData></coil>" +
+                "<block localId=\"11\" height=\"2\" width=\"2\" typeName=\"Valve\" instanceName=\"V1\">" + Pos + "<inputVariables>" +
+                "<variable formalParameter=\"EN\">" + Pin("1") + "</variable><variable formalParameter=\"IN\">" + Pin("6") + "</variable></inputVariables>" +
+                "<outputVariables><variable formalParameter=\"Q\">" + Out + "</variable></outputVariables><addData><InstrInfo InstrID=\"300\"/></addData></block>" +
+                Contact(6, 0, "D") + "</LD></body><addData><BlockType>blk</BlockType></addData></pou></pous></types></project>";
+            string output = Run(Behind.File("analysis-rungs.xml", xml), "-xLB", "-rV");
+            Assert.Contains("1 BLOCK Valve V1", output);
+            Assert.Contains("1 NOCON D", output);
+            Assert.DoesNotContain("rung id", output);
+            Assert.Matches(@"Main\.V1\.IN +BOOL +--W----", output);
+        }
+
+        static string Udt(string name, string member)
+        {
+            return "<dataType name=\"" + name + "\"><baseType><struct>" + member + "</struct></baseType></dataType>";
+        }
+
+        /// <summary>
+        /// A structure whose one member lies at byte 0 is sized by it; a type name may hold
+        /// "array"; a derived variable needs no addData; an element's member keeps its name.
+        /// </summary>
+        [Fact]
+        public void DerivedTypesAndElementMembersKeepTheirParts()
+        {
+            const string level = "<variable name=\"Level\"><type><DINT/></type><addData><UDTElementInfo BitMask=\"0\" ByteOffset=\"0\"/></addData></variable>";
+            string xml = "<project><types><dataTypes>" + Udt("Tank", level) + Udt("TankArray", level) + "</dataTypes><pous>" +
+                "<pou name=\"Main\" pouType=\"function\"><interface><localVars>" +
+                "<variable name=\"T1\"><type><derived name=\"Tank\"/></type></variable>" +
+                "<variable name=\"Tanks\"><type><derived name=\"TankArray\"/></type></variable>" +
+                "</localVars></interface><body><ST>Q := Cell[2].Level;</ST></body><addData><BlockType>blk</BlockType></addData></pou></pous></types></project>";
+            string output = Run(Behind.File("analysis-derived.xml", xml), "-mV", "-rV");
+            Assert.Contains("Tank, 4 Bytes", output);
+            Assert.Matches(@"Main\.Tanks +TankArray ", output);
+            Assert.Matches(@"Main\.T1\.Level +DINT ", output);
+            Assert.Matches(@"(?m)^Cell\[2\]\.Level +-R-", output);
+
+            // A member without a type stops the derived stage with a message.
+            string bad = Behind.File("analysis-untyped.xml", "<project><types><dataTypes>" + Udt("Bad", "<variable name=\"Loose\"/>") +
+                "</dataTypes><pous><pou name=\"P\" pouType=\"function\"><body><ST>Q := 1;</ST></body><addData><BlockType>blk</BlockType></addData></pou></pous></types></project>");
+            Assert.Equal(-3, Behind.Run(out output, "-X", bad));
+            Assert.Contains("Trying to process Bad but had a problem with Loose", output);
+        }
+
+        [Fact]
+        public void AFractionalConstantReadsItsPointInAnyCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, new Instructions.Utility.Constant("1.5").DoubleValue);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void AnUnknownPouTypeFailsItsFileNamedByItsOwnPath()
         {

@@ -48,7 +48,7 @@ namespace Lanvonor.Tests
         public void InterfaceFileSizesACustomBlockParameter()
         {
             string pre = Preload("t4-ifpre.xml", "Speed", "INT", "%R00100");
-            string def = Behind.File("t4-if.txt", "MyFB\n    I IN1 WORD[2,3] six words\n    I RAW INT raw counts {0..4095}\n    I BAD FOO\n");
+            string def = Behind.File("t4-if.txt", "    I STRAY INT before any block\nMyFB\n    I IN1 WORD[2,3] six words\n    I RAW INT raw counts {0..4095}\n    I BAD FOO\n");
             string prog = Behind.File("t4-if.xml", "<project><types><pous><pou name=\"Main\" pouType=\"function\"><addData><BlockType>blk</BlockType></addData><body><LD>"
                 + "<leftPowerRail localId=\"1\" height=\"1\" width=\"1\"><position x=\"0\" y=\"0\"/></leftPowerRail>"
                 + "<inVariable localId=\"2\" height=\"1\" width=\"1\"><position x=\"1\" y=\"1\"/><addData><VarInfo Flags=\"0\"/></addData><expression>Speed</expression></inVariable>"
@@ -59,6 +59,7 @@ namespace Lanvonor.Tests
             Assert.Matches(@"I\s+IN1\s+WORD\[2\]\[3\]\s+six words", output);
             Assert.Matches(@"I\s+RAW\s+INT\s+raw counts \{0\.\.4095\}", output);
             Assert.Contains("Block MyFB: Invalid parameter definition: I BAD FOO", output);
+            Assert.DoesNotContain("STRAY", output);
             Assert.Matches(@"Speed\s+INT\s+%R00100\s+-R-----\s+d", output);
             Assert.Matches(@"R00101\s+INT\s+%R00101\s+-R-----", output);
             Assert.Matches(@"R00105\s+INT\s+%R00105\s+-R-----", output);

@@ -177,9 +177,8 @@ namespace Lanvonor.Analysis.Sections
           hasDerivedType = true;
 
           var derivedParent = _data.ByName(derivedVar.Key);
-          // The message list is created before the null check below, so this line assumes ByName
-          // found the parent.
-          if (!derivedParent.DataType.ProcessedDerived)
+          // A parent that ByName does not find is listed as failed and is not expanded.
+          if (derivedParent != null && !derivedParent.DataType.ProcessedDerived)
           {
             derivedParent.DerivedMsgs = new MsgList();
           }
@@ -205,11 +204,11 @@ namespace Lanvonor.Analysis.Sections
                                derivedVar.Key,
                                derivedVar.Value,
                                derivedSize,
-                               (derivedParent.DataType.ProcessedDerived && derivedParent.DerivedDisplayed) ? " (previously processed)" : "");
+                               (derivedParent != null && derivedParent.DataType.ProcessedDerived && derivedParent.DerivedDisplayed) ? " (previously processed)" : "");
 
           // Each parent is expanded only once across calls; later references only replay any
           // messages that were not yet shown.
-          if (!derivedParent.DataType.ProcessedDerived)
+          if (derivedParent != null && !derivedParent.DataType.ProcessedDerived)
           {
             derivedParent.DataType.ProcessedDerived = true;
 
@@ -255,7 +254,7 @@ namespace Lanvonor.Analysis.Sections
     /// with the given prefix for each line and release them once shown.</summary>
     void DisplayParentMsg(Variable parent, string sdent)
     {
-      if (parent.DerivedMsgs == null)
+      if (parent == null || parent.DerivedMsgs == null)
       {
         return;
       }

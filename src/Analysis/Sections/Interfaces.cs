@@ -175,10 +175,8 @@ namespace Lanvonor.Analysis.Sections
                 {
                     if (varSummary.VariableClass == Variable.Class.Local || varSummary.VariableClass == Variable.Class.Global)
                     {
-                        // varrAddData is dereferenced with no null check. For a local or global
-                        // variable in a function block or parameterized block, the XML must
-                        // contain an addData element or this line throws.
-                        IEnumerable<System.Xml.Linq.XElement> varrAddDatas = from ad in varrAddData.Elements() select ad;
+                        // A variable without an addData element has nothing to check here.
+                        IEnumerable<System.Xml.Linq.XElement> varrAddDatas = from ad in (varrAddData?.Elements() ?? Enumerable.Empty<System.Xml.Linq.XElement>()) select ad;
                         foreach (System.Xml.Linq.XElement varrAddData_ in varrAddDatas)
                         {
                             string varrAD = varrAddData_.Name.ToString().ToLower();
@@ -536,7 +534,7 @@ namespace Lanvonor.Analysis.Sections
             }
 
             /* Ensure that we handle the Address and Descriptions */
-            IEnumerable<System.Xml.Linq.XElement> varrAddDatas = from ad in varr.Element("addData").Elements() select ad;
+            IEnumerable<System.Xml.Linq.XElement> varrAddDatas = from ad in (varr.Element("addData")?.Elements() ?? Enumerable.Empty<System.Xml.Linq.XElement>()) select ad;
             foreach (System.Xml.Linq.XElement varrAddData in varrAddDatas)
             {
                 switch (varrAddData.Name.ToString().ToLower())

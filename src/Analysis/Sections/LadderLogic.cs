@@ -450,10 +450,9 @@ namespace Lanvonor.Analysis.Sections
                             IInsBase inB = _pou.InstructionCache.Dict[n];
                             if (inB != null)
                             {
-                                // Back-fills with currentRung, the latest number handed out,
-                                // rather than with ins.rungId. The two differ when ins took an
-                                // older rung from a neighbour.
-                                BackfillRungId(currentRung, inB);
+                                // Back-fills with this instruction's own rung, which may be an
+                                // older rung taken from a neighbour.
+                                BackfillRungId(ins.rungId, inB);
                             }
                         }
                     }

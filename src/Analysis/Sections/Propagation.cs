@@ -613,12 +613,11 @@ namespace Lanvonor.Analysis.Sections
 							{
 								if(isPropogate) submap.Access.Accumulate(varAccess);
 								paddedList.Add(MappedFormatHelper(submap, isPropogate));
-								// A sub-variable starting past offset 0 that is at least as many
-								// registers wide as a multi-register variable must extend past its
-								// end. That is reported as an overlap.
+								// A sub-variable starting past offset 0 that reaches past the end of a
+								// multi-register variable is reported as an overlap.
 								if (subvar.Offset  > 0)
 								{
-									if(isPropogate && varr.DataType.SizedData.RegSize > 1 && submap.DataType.SizedData.RegSize >= varr.DataType.SizedData.RegSize)
+									if(isPropogate && varr.DataType.SizedData.RegSize > 1 && subvar.Offset + (varr.Address.IsBitAddress ? submap.DataType.SizedData.BitSize : submap.DataType.SizedData.RegSize) > sizeLimit)
 									{
 										messageList.Add(MsgElement.Severity.Error, me, "In Propagating mapped address variables, {0}, {1}, {2} overlaps {3}, {4}, {5}", submap.Name.Value, submap.DataType.BaseType, submap.Address.Display, varr.Name.Value, varr.DataType.BaseType, varr.Address.Display);
 									}

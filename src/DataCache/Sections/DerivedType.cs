@@ -11,7 +11,7 @@ namespace Lanvonor.DataCache.Sections
     /// </summary>
     class DerivedType
     {
-        int _maxOffset;
+        int _maxOffset = -1;
         int _size;
 
         /// <summary>
@@ -103,8 +103,8 @@ namespace Lanvonor.DataCache.Sections
                 }
 
                 // Size is the byte offset plus the size of the element placed furthest out, so an
-                // element at offset 8 with 4 bytes gives 12. An element at offset 0 never updates
-                // Size, and neither does a zero-sized one.
+                // element at offset 8 with 4 bytes gives 12. A zero-sized element never updates
+                // Size.
                 if ((udtElementInfo.ByteOffset > _maxOffset) && (elSize > 0))
                 {
                     _size = elSize;

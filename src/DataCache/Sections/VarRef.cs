@@ -412,7 +412,7 @@ namespace Lanvonor.DataCache.Sections
                                         verbString, varObj.Name.Value, nIndexedDescription);
                 messages.Add(MsgElement.Severity.Error, spName, varInlineMsg);
                 if (!Array_Elements_WithAddress(
-                    varObj.DataType.BaseCount, System.Math.Max(nIndexedInUnits, 1),
+                    varObj.DataType.BaseCount, System.Math.Max(nIndexedInUnits + (nIndexExtraBits > 0 ? 1 : 0), 1),
                     varObj, transfer, expression, accessCriteria, verbString, pouName, flag, messages)) return true;
             }
             return true;

@@ -101,8 +101,8 @@ namespace Lanvonor.Instructions.Utility
 				{
 					try
 					{
-						// Uses the current culture, so a comma-decimal locale can reject "1.5".
-						_doubleValue = System.Convert.ToDouble(_value);
+						// The point is the decimal separator whatever the current culture.
+						_doubleValue = System.Convert.ToDouble(_value, System.Globalization.CultureInfo.InvariantCulture);
 						_isValid = true;
 					}
 					catch (FormatException)

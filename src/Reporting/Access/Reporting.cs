@@ -77,10 +77,16 @@ namespace Lanvonor.Reporting.Access
             }
           if (ok)
             {
-            result &= VarReport(data, files, report, iIndent, messages, flag);
-            Console.Out.Flush();
-            Console.Out.Close();
-            Console.SetOut(stdOut);
+            try
+              {
+              result &= VarReport(data, files, report, iIndent, messages, flag);
+              }
+            finally
+              {
+              Console.Out.Flush();
+              Console.Out.Close();
+              Console.SetOut(stdOut);
+              }
             }
           else
             {

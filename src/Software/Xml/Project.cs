@@ -15,19 +15,11 @@ namespace Lanvonor.Software.Xml
         [XmlElement("fileHeader")]
         public ProjectT.FileHeader FileHeader { get; set; }
 
-        /// <summary>
-        /// Typed as FileHeader, so only the FileHeader attributes are read from contentHeader; the
-        /// ContentHeader class is not used here.
-        /// </summary>
         [XmlElement("contentHeader")]
-        public ProjectT.FileHeader ContentHeader { get; set; }
+        public ProjectT.ContentHeader ContentHeader { get; set; }
 
-        /// <summary>
-        /// Also typed as FileHeader, so the dataTypes and pous lists under types are not read
-        /// through this property.
-        /// </summary>
         [XmlElement("types")]
-        public ProjectT.FileHeader Types { get; set; }
+        public ProjectT.Types Types { get; set; }
 
     }
 

@@ -256,7 +256,7 @@ namespace Lanvonor.Program.CommandLine.Processing
 		private string HelpSummary(int wrapLength, int padWidth = 0, bool withUsage = false)
 		{
 			StringBuilder sb = new StringBuilder();
-			int lineWidth = ProgramName.Length;
+			int lineWidth = (withUsage ? "Usage: " : string.Empty).Length + ProgramName.Length;
 			string us = (withUsage ? "Usage: " : string.Empty) + ProgramName;
 			sb.Append(us);
 																										// Find all the options that are licensed correctly
@@ -286,6 +286,7 @@ namespace Lanvonor.Program.CommandLine.Processing
 				}
 				sb.AppendLine();
 				sb.Append(new string(' ', us.Length));
+				lineWidth = us.Length;
 				foreach (IArgOptions item in _optionList)
 				{
 					hi = HelpSummaryOf(false, item.Options, wrapLength, lineWidth, us.Length);
@@ -346,6 +347,7 @@ namespace Lanvonor.Program.CommandLine.Processing
 			{
 				if (lineRequired) sb.AppendLine();
 				sb.AppendFormat("For support and to report bugs, send emails to {0}{1}", EmailAddress, Environment.NewLine);
+				lineRequired = false;
 			}
 			if (WebAddress != null && WebAddress.Length > 0)
 			{

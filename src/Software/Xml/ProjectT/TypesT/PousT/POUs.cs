@@ -304,6 +304,8 @@ namespace Lanvonor.Software.Xml.ProjectT.TypesT.PousT
                 public string Documentation { get; set; }
                 [XmlElement("initialValue")]
                 public InitialValue InitialValue { get; set; }
+                [XmlElement("addData")]
+                public VariableT.AddData AddData { get; set; }
             }
         }
 
