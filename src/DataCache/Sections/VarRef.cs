@@ -655,22 +655,22 @@ namespace Lanvonor.DataCache.Sections
             MsgFlag flag, MsgList messages)
         {
             const string spName = "";
-            List<string> bownNames;
-            Variable dintVariable;
+            List<string> memberNames;
+            Variable memberVariable;
 
             //We might be dependent upon some other variable as well, if its derived
             if (varObj.DataType.IsDerived)
             {
                 // List returns the member variable names of the derived instance. Null means the
                 // type is unknown, which is logged and returns false.
-                bownNames = _data.DerivedTypeCache.List(varObj.DataType.BaseType, varObj.Name.Value);
-                if (bownNames != null)
-                    foreach (var bownName in bownNames)
+                memberNames = _data.DerivedTypeCache.List(varObj.DataType.BaseType, varObj.Name.Value);
+                if (memberNames != null)
+                    foreach (var memberName in memberNames)
                     {
-                        dintVariable = _data.ByName(bownName);
+                        memberVariable = _data.ByName(memberName);
                         // Members that are not found are skipped silently.
-                        if (dintVariable != null &&
-                            !Access(dintVariable, accessCriteria, verbString, flag, messages))
+                        if (memberVariable != null &&
+                            !Access(memberVariable, accessCriteria, verbString, flag, messages))
                             //Must exit on 1st error because later on we check for "Ignore" return values
                             return true;
                     }
