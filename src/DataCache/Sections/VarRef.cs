@@ -304,9 +304,9 @@ namespace Lanvonor.DataCache.Sections
                         //let the call add it as a standard variable later.
 
                         //Rebuild the variable, but with the new address
-                        var newAddress = lclAddress.Substring(1);
+                        var newName = lclAddress.Substring(1);
 
-                        var newVarObj = new Variable(newAddress, lclAddress, varObj.DataType.BaseType,
+                        var newVarObj = new Variable(newName, lclAddress, varObj.DataType.BaseType,
                                                                         DataType.TypeClass.Standard,
                                                                         AutoDescription(verbString,
                                                                         accessCriteria.Dump2(true),
@@ -450,9 +450,9 @@ namespace Lanvonor.DataCache.Sections
                         //let the call add it as a standard variable later.
 
                         //Rebuild the variable, but with the new address
-                        var newAddress = lclAddress.Substring(1);
+                        var newName = lclAddress.Substring(1);
 
-                        var newVarObj = new Variable(newAddress, lclAddress, varObj.DataType.BaseType,
+                        var newVarObj = new Variable(newName, lclAddress, varObj.DataType.BaseType,
                                                                         DataType.TypeClass.Standard,
                                                                         AutoDescription(verbString,
                                                                         accessCriteria.Dump2(true),
