@@ -179,10 +179,10 @@ namespace Lanvonor.Variables
                 IsArray = true;
 
                 string dimBase = null;
-                var idxs = new List<int>();
-                var dirIdxs = new List<int>();
-                var iRef = new List<bool>();
-                var dRef = new List<bool>();
+                var lowerBounds = new List<int>();
+                var upperBounds = new List<int>();
+                var lowerIsInt = new List<bool>();
+                var upperIsInt = new List<bool>();
                 // Members other than dimension elements name the element type. A second such
                 // member aborts the parse with IsValid left false.
                 var childEls = varEl.Element(XMLNames.Type_El).Element(XMLNames.Array_El).Elements().Select(el => el);
@@ -198,13 +198,13 @@ namespace Lanvonor.Variables
                         // Each dimension's lower and upper bounds are recorded, with -1 where they
                         // are not integers. Only the upper values become Dim1 and Dim2.
                         bool isInt = Int32.TryParse(el.Attribute(XMLNames.Dimension_Attr_Lower).Value.ToString(), out tmp);
-                        iRef.Add(isInt);
-                        idxs.Add((isInt) ? tmp : -1);
+                        lowerIsInt.Add(isInt);
+                        lowerBounds.Add((isInt) ? tmp : -1);
 
                         int tmp2 = 0;
                         bool isInt2 = Int32.TryParse(el.Attribute(XMLNames.Dimension_Attr_Upper).Value.ToString(), out tmp2);
-                        dirIdxs.Add((isInt2) ? tmp2 : -1);
-                        dRef.Add(isInt2);
+                        upperBounds.Add((isInt2) ? tmp2 : -1);
+                        upperIsInt.Add(isInt2);
                     }
                     else
                     {
@@ -223,22 +223,22 @@ namespace Lanvonor.Variables
                 {
                     // Malformed bounds, or other than one or two dimensions, leave IsValid false.
                     bool allOk = true;
-                    allOk &= ((idxs.Count == 1) || (idxs.Count == 2));
-                    foreach (bool b in iRef) { allOk &= b; }
-                    foreach (bool b in dRef) { allOk &= b; }
-                    foreach (int i in idxs) { allOk &= (i >= 0); }
-                    foreach (int i in dirIdxs) { allOk &= (i >= 0); }
+                    allOk &= ((lowerBounds.Count == 1) || (lowerBounds.Count == 2));
+                    foreach (bool b in lowerIsInt) { allOk &= b; }
+                    foreach (bool b in upperIsInt) { allOk &= b; }
+                    foreach (int i in lowerBounds) { allOk &= (i >= 0); }
+                    foreach (int i in upperBounds) { allOk &= (i >= 0); }
                     if (!allOk) return;
 
                     // Build member values
-                    if (dirIdxs.Count > 0)
+                    if (upperBounds.Count > 0)
                     {
-                        Dim1 = dirIdxs[0];
+                        Dim1 = upperBounds[0];
                         Dimensions++;
                     }
-                    if (dirIdxs.Count > 1)
+                    if (upperBounds.Count > 1)
                     {
-                        Dim2 = dirIdxs[1];
+                        Dim2 = upperBounds[1];
                         Dimensions++;
                     }
                     BaseType = dimBase;
