@@ -485,8 +485,7 @@ namespace Lanvonor.Variables
         public string Dump()
         {
             var properType = Proper(BaseType, Dimensions, Dim1, Dim2);
-            var line = string.Format("{0,-32} {1,-32} {2}", Name, properType, ((IsValid) ? "" : "(Not Valid)"));
-            return line;
+            return string.Format("{0,-32} {1,-32} {2}", Name, properType, ((IsValid) ? "" : "(Not Valid)"));
         }
 
         public static bool IsArrayMatch(string text)
