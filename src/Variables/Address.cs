@@ -487,7 +487,7 @@ namespace Lanvonor.Variables {
         /// then "address" can be null (otherwise, invalid).
         /// </summary>
         public bool Update(string address, bool isSystemVariable) {
-            bool b = true;
+            bool isValid = true;
             string address2 = (address == null || address.Trim().Length == 0) ? null : address.Trim();
 
             if (address2 == null) {
@@ -512,7 +512,7 @@ namespace Lanvonor.Variables {
                     this._formatString = null;
                 }
 
-                b = true;
+                isValid = true;
             }
             else if (address2.StartsWith("%")) {
                 // check/update numeric address
@@ -532,7 +532,7 @@ namespace Lanvonor.Variables {
                         this._index = index;
                     else {
                         this._index = Int32.MinValue;
-                        b = false;
+                        isValid = false;
                     }
 
                     // Extract bit index (if there is one)
@@ -543,7 +543,7 @@ namespace Lanvonor.Variables {
                             this._bit = bit;
                         else {
                             this._bit = Int32.MinValue;
-                            b = false;
+                            isValid = false;
                         }
                     }
                     else
@@ -561,11 +561,11 @@ namespace Lanvonor.Variables {
                     // missing from MapArea would match here, but the address would come out
                     // invalid.
                     if (this._area == MArea.Undefined)
-                        b = false;
+                        isValid = false;
                 }
                 else {
                     // Error
-                    b = false;
+                    isValid = false;
                 }
             }
             else {
@@ -579,10 +579,10 @@ namespace Lanvonor.Variables {
                 this._bit = null;
                 this._formatString = null;
 
-                b = true;
+                isValid = true;
             }
 
-            this._isValid = b;
+            this._isValid = isValid;
 
             return this._isValid;
         }
