@@ -36,7 +36,7 @@ namespace Lanvonor.Variables
                 string val = el.Value.ToString();
 
                 Int32 index1 = 0;
-                Int32 index2 = 0;
+                Int32 index2 = noDim;
 
                 if ((f.Length > 0) && (!Int32.TryParse(f[0], out index1)))
                 {
