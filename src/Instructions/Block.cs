@@ -45,16 +45,16 @@ namespace Lanvonor.Instructions
 
             instanceName = instr.StrAttribute(XMLNames.Instruction_Attr_InstanceName);
 
-            Type type_temp;
+            Type parsedType;
 
             // Any type name that is not a member of the Type enum (matched case-insensitively) is
             // treated as a user-defined function block.
-            if (!Enum.TryParse<Type>(typeName, true, out type_temp))
+            if (!Enum.TryParse<Type>(typeName, true, out parsedType))
             {
-                type_temp = Type.CUSTOMFB;
+                parsedType = Type.CUSTOMFB;
             }
 
-            type = type_temp;
+            type = parsedType;
 
             // Types missing from _blockTypes fall back to Group.Unknown instead of throwing.
             if (_blockTypes.ContainsKey(type))
@@ -79,14 +79,14 @@ namespace Lanvonor.Instructions
 
             if (invars != null)
             {
-                var easysLowLevel = 
+                var inputVarEls = 
                     from vars
                     in invars.Descendants(XMLNames.Variable_El)
                     select vars;
 
-                foreach (var easyLowLevel in easysLowLevel)
+                foreach (var inputVarEl in inputVarEls)
                 {
-                    string formalParameter = easyLowLevel.StrAttribute(XMLNames.Variable_Attr_FormalParameter);
+                    string formalParameter = inputVarEl.StrAttribute(XMLNames.Variable_Attr_FormalParameter);
 
                     // A blank formal parameter stops the whole constructor. Inputs read so far are
                     // kept, and the outputs are never read.
@@ -113,7 +113,7 @@ namespace Lanvonor.Instructions
 
                         var locConnections =
                             from connIn
-                            in easyLowLevel.Descendants(XMLNames.ConnectionPointIn_El)
+                            in inputVarEl.Descendants(XMLNames.ConnectionPointIn_El)
                             select connIn;
 
                         // One parameter can have several connection points, for example inputs
@@ -153,24 +153,24 @@ namespace Lanvonor.Instructions
             }
 
             var outvars = instr.Element(XMLNames.OutputVariables_El);
-            bool contensOut = false;
+            bool hasY0 = false;
             
             if (outvars != null)
 	        {
-		        var easysLowLevelOut = 
+		        var outputVarEls = 
                     from vars
                     in outvars.Descendants(XMLNames.Variable_El)
                     select vars;
 
-                foreach (var easyLowLevelOut in easysLowLevelOut)
+                foreach (var outputVarEl in outputVarEls)
                 {
-                    string formalParameter = easyLowLevelOut.StrAttribute(XMLNames.Variable_Attr_FormalParameter);
+                    string formalParameter = outputVarEl.StrAttribute(XMLNames.Variable_Attr_FormalParameter);
 
                     // Outputs with a blank formal parameter are skipped silently. A blank input,
                     // by contrast, aborts parsing.
                     if (!formalParameter.IsNullOrBlank())
                     {
-                        var conn = easyLowLevelOut.Element(XMLNames.ConnectionPointOut_El);
+                        var conn = outputVarEl.Element(XMLNames.ConnectionPointOut_El);
 
                         // An output without a connection point aborts the constructor, and any
                         // outputs after it are not recorded.
@@ -190,7 +190,7 @@ namespace Lanvonor.Instructions
                             // The comparison ignores case, so "y0" also counts as the Y0 output.
                             if (String.Compare(formalParameter, "Y0", true) == 0)
                             {
-                                contensOut = true;
+                                hasY0 = true;
                             }
                         }                        
                     }
@@ -198,7 +198,7 @@ namespace Lanvonor.Instructions
                 // Y0 always exists once an outputVariables element is present, using an
                 // unconnected ConnectionOut when the XML has none. Without that element,
                 // connectionsOut may stay empty.
-                if (!contensOut)
+                if (!hasY0)
                 {
                     connectionsOut["Y0"] = new ConnectionOut();
                 }
@@ -283,14 +283,14 @@ namespace Lanvonor.Instructions
                 return DataType.UNKNOWN;
             }
 
-            DataType toT_temp = DataType.UNKNOWN;
+            DataType dataType = DataType.UNKNOWN;
 
-            if (!parameters.TryGetValue(type, parameter.ToUpper().Trim(), out toT_temp))
+            if (!parameters.TryGetValue(type, parameter.ToUpper().Trim(), out dataType))
             {
                 return DataType.UNKNOWN;
             }
 
-            return toT_temp;
+            return dataType;
         }
 
         /// <summary>
@@ -721,9 +721,9 @@ namespace Lanvonor.Instructions
                 return true;
             }                                                                    
 
-            AccessCriteriaOpt access2 = new AccessCriteriaOpt(access);
+            AccessCriteriaOpt criteria = new AccessCriteriaOpt(access);
 
-            if (!access2.IsValid)
+            if (!criteria.IsValid)
             {
                 string debug_msg2 = string.Format("In POU {0}, rung {1}, Invalid access criteria for Variable {2}",
                     _pou.Name, rung, varName);
@@ -731,7 +731,7 @@ namespace Lanvonor.Instructions
                 return true;
             }
             
-            return _data.VarRef.Access(foundVar, access2, $"In POU {_pou.Name}, rung {rung}", flag, Messages) || true;
+            return _data.VarRef.Access(foundVar, criteria, $"In POU {_pou.Name}, rung {rung}", flag, Messages) || true;
         }
     }
 }
