@@ -91,17 +91,17 @@ namespace Lanvonor.Instructions
       // Tries the instance name as given first, then qualified by the POU name, as
       // SetAccessInBlock does.
       string instance = instanceName;
-      Variable blkType = _data.ByName(instance);
-      if (blkType == null) {
+      Variable instanceVar = _data.ByName(instance);
+      if (instanceVar == null) {
         instance = $"{_pou.Name}.{instanceName}";
-        blkType = _data.ByName(instance);
+        instanceVar = _data.ByName(instance);
       }
 
-      if ( blkType != null ) {
+      if ( instanceVar != null ) {
 
         // Selects every variable whose name starts with the block's base type and a dot, so
         // each declared member of the type is visited.
-        List<Variable> vars = _data.ByNameRegex(string.Format(@"^{0}\..*$", blkType.DataType.BaseType));
+        List<Variable> vars = _data.ByNameRegex(string.Format(@"^{0}\..*$", instanceVar.DataType.BaseType));
 
         bool gotY0 = false;
 
@@ -127,21 +127,21 @@ namespace Lanvonor.Instructions
               //
               // This is why all this matters
               //
-              Variable tmpVar = _data.ByName(newInstanceName);
+              Variable instanceMember = _data.ByName(newInstanceName);
 
-              if ( tmpVar != null ) {
+              if ( instanceMember != null ) {
 
                 // Union-ize the Access
-                tmpVar.Access.Accumulate(var.Access);
+                instanceMember.Access.Accumulate(var.Access);
 
-                switch( tmpVar.ClassType ) {
+                switch( instanceMember.ClassType ) {
 
                   case Variable.Class.Input:
 
                     // An input counts as written only when something is wired to it; a pin with an
                     // empty connection list is not a write.
                     if ( connectionsIn.ContainsKey( field) ) {
-                      tmpVar.Access.IsWrite = connectionsIn[field] != null && connectionsIn[field].Count > 0;
+                      instanceMember.Access.IsWrite = connectionsIn[field] != null && connectionsIn[field].Count > 0;
                     }
 
                     break;
@@ -152,11 +152,11 @@ namespace Lanvonor.Instructions
                       if ( connectionsOut[field].backIDs == null ) {
                         Console.WriteLine("*&*&*&*& OOOPS");
                       }
-                      tmpVar.Access.IsRead = connectionsOut[field].backIDs != null && connectionsOut[field].backIDs.Count > 0;
+                      instanceMember.Access.IsRead = connectionsOut[field].backIDs != null && connectionsOut[field].backIDs.Count > 0;
                     }
                     else { 
                       // An output with no outgoing connection is never read by the rung.
-                      tmpVar.Access.IsRead = false; // it's write-only
+                      instanceMember.Access.IsRead = false; // it's write-only
                     }
 
                     break;
