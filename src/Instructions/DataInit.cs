@@ -21,12 +21,12 @@ namespace Lanvonor.Instructions
             }
 
             // A missing or non-integer length throws rather than defaulting.
-            int? lngth = dataInit.IntAttribute(XMLNames.DataInit_Attr_Length);
-            if (lngth == null)
+            int? length = dataInit.IntAttribute(XMLNames.DataInit_Attr_Length);
+            if (length == null)
             {
                 throw new System.ArgumentException("DataInit(XElement dataInit) length Attribute is not valid");
             }
-            this.length = (int)lngth;
+            this.length = (int)length;
 
             this.data = dataInit.Value.ToString();
 

@@ -35,7 +35,7 @@ namespace Lanvonor.Instructions
             int? id      = instrInfo.IntAttribute(XMLNames.InstrInfo_Attr_InstrID);
             int? flags   = instrInfo.IntAttribute(XMLNames.InstrInfo_Attr_Flags);
             int? flagsEx = instrInfo.IntAttribute(XMLNames.InstrInfo_Attr_FlagsEx);
-            int? lngth   = instrInfo.IntAttribute(XMLNames.InstrInfo_Attr_Length);
+            int? length  = instrInfo.IntAttribute(XMLNames.InstrInfo_Attr_Length);
 
             if (id == null)
             {
@@ -45,7 +45,7 @@ namespace Lanvonor.Instructions
             // -1 marks absent flags, and a missing length counts as 1.
             this.flags = flags ?? -1;
             this.flagsEx = flagsEx ?? -1;
-            this.length = lngth ?? 1;
+            this.length = length ?? 1;
 
             this.segmentFlags = new List<SegmentFlags>();
               // Descendants also picks up nested segmentFlags, not only direct children.

@@ -59,7 +59,7 @@ namespace Lanvonor.POU.Sections
         return null;
 
       string inter = m.Groups["Interface"].Value.ToString();
-      int ndex = int.Parse(m.Groups["Index"].Value.ToString());
+      int index = int.Parse(m.Groups["Index"].Value.ToString());
 
       // The pin numbers are defined by the parameter order in the class definition
 
@@ -82,10 +82,10 @@ namespace Lanvonor.POU.Sections
 
       // Index 0 or one beyond the group size returns null; for example Y3 with two outputs returns
       // null.
-      if (ndex < 1 || ndex > group.Count)
+      if (index < 1 || index > group.Count)
         return null;
 
-      return group[ndex - 1];
+      return group[index - 1];
 
     }
 
