@@ -39,13 +39,12 @@ namespace Lanvonor.Instructions
 		{
 			if (parameter != String.Empty)
 				return null;
-			var varTest = _data.ByScopedName(_pou.Name, Expression, true);
+			Variable var = _data.ByScopedName(_pou.Name, Expression, true);
 
-			if (varTest == null)
+			if (var == null)
 			{
 				return null;
 			}
-			Variable var = varTest as Variable;
 			// A built-in type returns its own size directly.
 			SizedData sd = var.DataType.SizedData;
 			if (sd.Type == Utility.SizedData.DataType.UNKNOWN)
