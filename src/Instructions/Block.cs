@@ -265,11 +265,10 @@ namespace Lanvonor.Instructions
         {
             // Output looks like padding, rung text, id, "BLOCK", type name, then an optional "
             // instance", then any annotated inputs.
-            string result = string.Format("{0}{1}BLOCK {2}{3}{4}{5}",
+            return string.Format("{0}{1}BLOCK {2}{3}{4}{5}",
                 new string(' ', basePaddingWidth), rungNum? string.Format(rungFormat, rungId) : RungNumberPadding(), IdText(), typeName,
                 instanceName != null ? " " + instanceName : "",
                 AnnotateInputs());
-            return result;
         }
 
         /// <summary>
@@ -625,9 +624,7 @@ namespace Lanvonor.Instructions
         {
             if(connectionsIn.ContainsKey(parameter))
 	        {
-                var inputs = connectionsIn[parameter];
-
-                return inputs;	 
+                return connectionsIn[parameter];
 	        }
 
             return null;
@@ -667,9 +664,7 @@ namespace Lanvonor.Instructions
 
                 if (foundInputVar != null)
                 {
-                    var constant = new Constant(foundInputVar.Expression);
-
-                    return constant;
+                    return new Constant(foundInputVar.Expression);
                 }
             }
             return null;

@@ -272,8 +272,7 @@ namespace Lanvonor.Instructions
         }
         public override string ToString(int basePaddingWidth, bool rungNum = true)
         {
-            string msg;
-            msg = string.Format("{0}{1}BLOCK {2}{3} {4} ({5}){6}",
+            return string.Format("{0}{1}BLOCK {2}{3} {4} ({5}){6}",
                 new string(' ', basePaddingWidth),
                 (rungNum) ? string.Format(rungFormat, rungId) : RungNumberPadding(),
                 IdText(),
@@ -281,7 +280,6 @@ namespace Lanvonor.Instructions
                 ((instanceName != null) ? string.Format(" {0}",instanceName) : ""),
                 SvcRequest.ToString(),
                 AnnotateInputs());
-            return msg;
         }
     }
 }

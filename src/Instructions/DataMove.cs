@@ -73,8 +73,7 @@ namespace Lanvonor.Instructions
                     return null;
                 }
                 InVariable inv = (InVariable)instr;
-                SizedData szD = inv.GetDataTypeSize(string.Empty);
-                return szD;
+                return inv.GetDataTypeSize(string.Empty);
             }
             else
             {

@@ -57,8 +57,7 @@ namespace Lanvonor.Instructions
 						return null;
 					// Derived type sizes are counted in bytes, for example a 6-byte structure in
 					// an array of 4 gives BYTE x 24.
-					SizedData sizedData = new SizedData(var.DataType.BaseType, SizedData.DataType.BYTE, ((int)type.Size) * var.DataType.BaseCount);
-					return sizedData;
+					return new SizedData(var.DataType.BaseType, SizedData.DataType.BYTE, ((int)type.Size) * var.DataType.BaseCount);
 				}
 				return null;
 			}

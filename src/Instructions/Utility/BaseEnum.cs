@@ -43,9 +43,7 @@ namespace Lanvonor.Instructions.Utility
         }
         public static string MakeString(BaseInstrEnum enumValue)
         {
-            BaseInstrEnum selectedCase = enumValue;
-
-            switch (selectedCase)
+            switch (enumValue)
             {
                 case (BaseInstrEnum.Block):
                     return "Block";
