@@ -44,9 +44,9 @@ namespace Lanvonor.Program
         /// the console, because logging may need the very library that is missing, and it ends the
         /// process with a distinct exit code.
         /// </summary>
-        static UnhandledExceptionEventHandler df = new UnhandledExceptionEventHandler((x, y) =>
+        static UnhandledExceptionEventHandler unhandledExceptionHandler = new UnhandledExceptionEventHandler((sender, e) =>
             {
-                Exception ex = y.ExceptionObject as Exception;
+                Exception ex = e.ExceptionObject as Exception;
                 if (ex is FileNotFoundException)
                 {
                     // Must handle missing library crash without trying to log due to missing dll(s) 
@@ -88,7 +88,7 @@ namespace Lanvonor.Program
         /// </summary>
         static Program()
         {
-            AppDomain.CurrentDomain.UnhandledException += df;
+            AppDomain.CurrentDomain.UnhandledException += unhandledExceptionHandler;
         }
 
         static int Main(string[] args)
