@@ -17,13 +17,13 @@ namespace Lanvonor.Program.CommandLine.Definition {
     public bool HasUnlicensed(Functionality licensedFunctionality) {
       if (Options == null) return false;
 
-      var daUnlicensed = false;
+      var hasUnlicensed = false;
       // Checks every option without stopping early; true when any one of them is not licensed.
       foreach (var opt in Options) {
-          daUnlicensed |= ! opt.IsLicensed(licensedFunctionality);
+          hasUnlicensed |= ! opt.IsLicensed(licensedFunctionality);
       }
 
-      return daUnlicensed;
+      return hasUnlicensed;
     }
 
   }
