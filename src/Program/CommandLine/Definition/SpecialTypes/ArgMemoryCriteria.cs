@@ -26,16 +26,16 @@ namespace Lanvonor.Program.CommandLine.Definition.SpecialTypes
 		/// </summary>
 		public override bool TestIsValid()
 		{
-			bool f = base.TestIsValid();
+			bool valid = base.TestIsValid();
 			if (IsRequired)																						// If it's required then check we have some stuff defined
 			{
-				if (_memoryCriteria == null)	f = false;							else	f &= _memoryCriteria.IsValid;
+				if (_memoryCriteria == null)	valid = false;							else	valid &= _memoryCriteria.IsValid;
 			}
 			else																								// else IIF someone has created the object, make sure it's valid
 			{
-				if (_memoryCriteria != null)																	f &= _memoryCriteria.IsValid;
+				if (_memoryCriteria != null)																	valid &= _memoryCriteria.IsValid;
 			}
-			return f;
+			return valid;
 		}
 		public override string ValidationError()
 		{

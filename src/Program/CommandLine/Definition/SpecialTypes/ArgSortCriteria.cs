@@ -24,16 +24,16 @@ namespace Lanvonor.Program.CommandLine.Definition.SpecialTypes
 		/// </summary>
 		public override bool TestIsValid()
 		{
-			bool f = base.TestIsValid();
+			bool valid = base.TestIsValid();
 			if (IsRequired)																						// If it's required then check we have some stuff defined
 			{
-				if (_sortCriteria == null)	f = false;							else	f &= _sortCriteria.IsValid;
+				if (_sortCriteria == null)	valid = false;							else	valid &= _sortCriteria.IsValid;
 			}
 			else																								// else IIF someone has created the object, make sure it's valid
 			{
-				if (_sortCriteria != null)																	f &= _sortCriteria.IsValid;
+				if (_sortCriteria != null)																	valid &= _sortCriteria.IsValid;
 			}
-			return f;
+			return valid;
 		}
 		public override string ValidationError()
 		{

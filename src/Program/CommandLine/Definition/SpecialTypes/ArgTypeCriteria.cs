@@ -24,16 +24,16 @@ namespace Lanvonor.Program.CommandLine.Definition.SpecialTypes
 		/// </summary>
 		public override bool TestIsValid()
 		{
-			bool f = base.TestIsValid();
+			bool valid = base.TestIsValid();
 			if (IsRequired)																						// If it's required then check we have some stuff defined
 			{
-				if (_typeCriteria == null)	f = false;							else	f &= _typeCriteria.IsValid;
+				if (_typeCriteria == null)	valid = false;							else	valid &= _typeCriteria.IsValid;
 			}
 			else																								// else IIF someone has created the object, make sure it's valid
 			{
-				if (_typeCriteria != null)																	f &= _typeCriteria.IsValid;
+				if (_typeCriteria != null)																	valid &= _typeCriteria.IsValid;
 			}
-			return f;
+			return valid;
 		}
 		public override string ValidationError()
 		{
