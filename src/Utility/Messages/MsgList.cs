@@ -100,14 +100,14 @@ namespace Lanvonor.Utility.Messages
                         // off.
                         if (msgSeverity == MsgElement.Severity.Error || msgSeverity == MsgElement.Severity.Warning && !flag.NoWarn)
                         {
-                            string t = (msgSeverity == MsgElement.Severity.Error) ? "** ERR  " : "++ Warn ";
-                            string m = string.Format(format, items);
+                            string severityTag = (msgSeverity == MsgElement.Severity.Error) ? "** ERR  " : "++ Warn ";
+                            string message = string.Format(format, items);
                             // An empty message with no function name prints as an empty line with
                             // no ERR or Warn tag.
-                            string u = m.Trim().Length == 0 && (functionName == null || functionName.Trim().Length == 0) ? "" : t;
+                            string tag = message.Trim().Length == 0 && (functionName == null || functionName.Trim().Length == 0) ? "" : severityTag;
                             // A function name "Load" gives the prefix "Load(): ".
-                            string f = functionName != null && functionName.Trim().Length > 0 ? string.Format("{0}(): ", functionName) : string.Empty;
-                            s = string.Format("{0}{1}{2}", u, f, m);
+                            string functionPrefix = functionName != null && functionName.Trim().Length > 0 ? string.Format("{0}(): ", functionName) : string.Empty;
+                            s = string.Format("{0}{1}{2}", tag, functionPrefix, message);
 
                             break;
                         }
