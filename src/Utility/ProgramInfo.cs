@@ -35,11 +35,9 @@ internal static class ProgramInfo
 	        isDemo = true;
         #endif
 
-        var versionString = string.Format("{0}{1}", 
+        return string.Format("{0}{1}", 
             ((isDemo) ? "D" : ""), 
             versionInfo.FileVersion);
-
-        return versionString;
     }
 
 

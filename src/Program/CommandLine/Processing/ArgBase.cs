@@ -70,9 +70,7 @@ namespace Lanvonor.Program.CommandLine.Processing
         /// </summary>
         public virtual ArgProc Process(string arg)
         {
-            ArgState st = State;
-
-            switch (st)
+            switch (State)
             {
                 case ArgState.NotSet:
                 // AllowMultipleSet re-enters here so repeatable options can match their name again
