@@ -116,7 +116,7 @@ namespace Lanvonor.Utility
             string divider = MatchedLength(indent, tag.Length, padding, type);
             if (newLine)
             {
-                messages.Add(MsgElement.Severity.Normal, (string)null); // Write blank text
+                messages.Add(MsgElement.Severity.Normal, null); // Write blank text
             }
             messages.Add(MsgElement.Severity.Normal, divider);
             messages.Add(MsgElement.Severity.Normal, MatchMessage(indent, padding, tag));
