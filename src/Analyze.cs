@@ -201,7 +201,7 @@ namespace Lanvonor
             string bodyTypeName = null;
             var bodyEl = pouXEl.Element(XMLNames.Body_El);
             XElement bodyLangEl = null;
-            bool quickProcess = false;
+            bool hasBodyLanguage = false;
 
 
             if (bodyEl != null)
@@ -216,9 +216,9 @@ namespace Lanvonor
                 if (bodyLangEl != null)
                 {
                     bodyTypeName = bodyLangEl.Name.ToString();
-                    // Here quickProcess means a body language element was found; when false the
+                    // When no body language element is found, the
                     // pou is cached and then reported as having no body.
-                    quickProcess = true;
+                    hasBodyLanguage = true;
                 }
             }
 
@@ -289,7 +289,7 @@ namespace Lanvonor
             string buffer = $"{pou.Name}  [ {Pou.BlockTypeName(pou.Type)},  {pou.Body.ToString()} ]";
             Separators.GenericSection(flagMessages, Separators.Type.Section, indent, 2, buffer, true);
 
-            if (quickProcess)
+            if (hasBodyLanguage)
             {
                 switch (pou.Body)
                 {
@@ -312,7 +312,7 @@ namespace Lanvonor
                 MsgList.WriteLine(flagMessages, MsgElement.Severity.Error, strNull, "In POU {0}, Failed to add the POU to cache", pou.Name);
             }
 
-            if (quickProcess == false)
+            if (hasBodyLanguage == false)
             {
                 MsgList.WriteLine(flagMessages, MsgElement.Severity.Error, strNull, "In POU {0},  Failed to find the body of the pou", name);
                 return true;
@@ -348,14 +348,14 @@ namespace Lanvonor
             // #################################################################
             // ##### pou body #####
             // The body follows flagBody, so a pou outside the name filter shows only its errors.
-            var _ladderFlags = new Lanvonor.Analysis.Utility.LadderFlags(procFlags, msgFlags) { MsgFlag = flagBody };
-            var _structTextFlags = new Lanvonor.Analysis.Utility.StructTextFlags(procFlags, msgFlags) { MsgFlag = flagBody };
+            var ladderFlags = new Lanvonor.Analysis.Utility.LadderFlags(procFlags, msgFlags) { MsgFlag = flagBody };
+            var structTextFlags = new Lanvonor.Analysis.Utility.StructTextFlags(procFlags, msgFlags) { MsgFlag = flagBody };
 
             if (bodyLangEl != null)
             {
                 // Body analysis runs only after interface and derived data, so the body can use
                 // what they stored.
-                if (!Bodies(indent + 2, bodyLangEl, pou, "Body", _ladderFlags, _structTextFlags)) return false;
+                if (!Bodies(indent + 2, bodyLangEl, pou, "Body", ladderFlags, structTextFlags)) return false;
             }
 
             // #################################################################
