@@ -195,21 +195,21 @@ internal class OrderedFileList
         // Extract the pou name from the attribute
         pouName = childList.First().Attribute("name")?.Value.ToString();
 
-        var elementsInNamespace2 = xDoc.Descendants("PouReference");
-        foreach (var elem in elementsInNamespace2)
+        var pouReferences = xDoc.Descendants("PouReference");
+        foreach (var elem in pouReferences)
         {
             refList.Add(elem.Value.ToString());
         }
         // Dependencies come from explicit PouReference elements plus the declared types of
         // interface and dataType variables.
-        var elementsInNamespace1 = xDoc.Descendants("interface").Descendants("variable");
-        foreach (var elem in elementsInNamespace1)
+        var interfaceVariables = xDoc.Descendants("interface").Descendants("variable");
+        foreach (var elem in interfaceVariables)
         {
             ProcessXMLElement(elem, refList);
         }
         
-        var elementsInNamespace3 = xDoc.Descendants("dataType").Descendants("variable");
-        foreach (var elem in elementsInNamespace3)
+        var dataTypeVariables = xDoc.Descendants("dataType").Descendants("variable");
+        foreach (var elem in dataTypeVariables)
         {
             ProcessXMLElement(elem, refList);
         }
