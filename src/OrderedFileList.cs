@@ -98,10 +98,9 @@ internal class OrderedFileList
         }
 
         // sort them so that least dependent files come first
-        Func<string, List<string>> gdp = GetDependencyList;
         // Referenced names with no file are sorted too, then dropped below, so only files that
         // were found end up in the result.
-        var sortedPouList = _pouNames.TSort(gdp, StringComparer.OrdinalIgnoreCase).ToList();
+        var sortedPouList = _pouNames.TSort(GetDependencyList, StringComparer.OrdinalIgnoreCase).ToList();
 
         var sortedFileList = new List<string>();
         foreach (var pouName in sortedPouList)
