@@ -117,7 +117,7 @@ namespace Lanvonor.Analysis.Sections
         }
 
         var lenStr = (dt.Value.Size != null && dt.Value.Size > 0)
-                   ? string.Format(", {0} Bytes", (int)dt.Value.Size)
+                   ? string.Format(", {0} Bytes", dt.Value.Size)
                    : string.Empty;
 
         var text = string.Format("{0}{1}{2}{3}",
@@ -534,7 +534,7 @@ namespace Lanvonor.Analysis.Sections
       {
         for (var i = 0; i < childType.Dim1; ++i)
         {
-          var arrayName = sChild.Name.GetOffset(new int?(i), null);
+          var arrayName = sChild.Name.GetOffset(i, null);
           // Element addresses are computed only for numeric addresses; otherwise elements get no
           // address.
           var arrayAddr = hasRegisters ? sChild.Address.GetOffset(i, size) : null;
@@ -553,7 +553,7 @@ namespace Lanvonor.Analysis.Sections
         {
           for (var j = 0; j < childType.Dim2; ++j)
           {
-            var arrayName = sChild.Name.GetOffset(new int?(i), new int?(j));
+            var arrayName = sChild.Name.GetOffset(i, j);
             // Row-major offset uses Dim2 as the row stride, for example i = 1, j = 2 with Dim2
             // = 3 gives offset 5 elements.
             var arrayAddr = hasRegisters ? sChild.Address.GetOffset(j + i * childType.Dim2, size) : null;
