@@ -39,7 +39,7 @@ namespace Lanvonor.Analysis.Sections
         public bool Process()
         {
             string Caller = string.Empty;
-            string stringTemp;
+            string ifcName;
 
             string caption = "Interface";
             Lanvonor.Utility.Separators.GenericSection(_flag, Lanvonor.Utility.Separators.Type.SubSection, _indent, 2, caption, true);
@@ -50,8 +50,8 @@ namespace Lanvonor.Analysis.Sections
             // the cache.
             foreach (System.Xml.Linq.XElement ifc in interfaces)
             {
-                stringTemp = ifc.Name.ToString();
-                switch (stringTemp)
+                ifcName = ifc.Name.ToString();
+                switch (ifcName)
                 {
                     case "localVars":
                         if (IFVars(_indent + 2, ifc) == false) { return false; }
@@ -72,7 +72,7 @@ namespace Lanvonor.Analysis.Sections
                     // false.
                     default:
                         MsgList.WriteLine(_flag, MsgElement.Severity.Normal);
-                        MsgList.WriteLine(_flag, MsgElement.Severity.Error, Caller, "In POU {0}, encountered an unknown interface: {1}", _pou.Name, stringTemp);
+                        MsgList.WriteLine(_flag, MsgElement.Severity.Error, Caller, "In POU {0}, encountered an unknown interface: {1}", _pou.Name, ifcName);
                         break;
                 }
             }
@@ -177,9 +177,9 @@ namespace Lanvonor.Analysis.Sections
                     {
                         // A variable without an addData element has nothing to check here.
                         IEnumerable<System.Xml.Linq.XElement> varrAddDatas = from ad in (varrAddData?.Elements() ?? Enumerable.Empty<System.Xml.Linq.XElement>()) select ad;
-                        foreach (System.Xml.Linq.XElement varrAddData_ in varrAddDatas)
+                        foreach (System.Xml.Linq.XElement addDataChild in varrAddDatas)
                         {
-                            string varrAD = varrAddData_.Name.ToString().ToLower();
+                            string varrAD = addDataChild.Name.ToString().ToLower();
                             if (varrAD == "variabledata")
                             {
                                 /* If the name of the variable starts with a # then we have an internal variable - it does not need to be a member */
@@ -422,11 +422,11 @@ namespace Lanvonor.Analysis.Sections
                 // One field "Name.Key" is added per entry in Instructions.Timer.DerivedVars, typed
                 // and documented from the entry. The prefix comes from varSummary, so fields end
                 // up as "Pou.Timer.Key".
-                foreach (KeyValuePair<string, Tuple<Instructions.Utility.SizedData.DataType, string>> gvm in timerVars)
+                foreach (KeyValuePair<string, Tuple<Instructions.Utility.SizedData.DataType, string>> timerField in timerVars)
                 {
-                    timerVar.Name = String.Format("{0}.{1}", varSummary.Name, gvm.Key.ToString());
-                    timerVar.TypeName = gvm.Value.Item1.ToString();
-                    timerVar.Documentation = gvm.Value.Item2.ToString();
+                    timerVar.Name = String.Format("{0}.{1}", varSummary.Name, timerField.Key.ToString());
+                    timerVar.TypeName = timerField.Value.Item1.ToString();
+                    timerVar.Documentation = timerField.Value.Item2.ToString();
                     if ((varrVar = GeneralVar(indent, timerVar)) == null) { return false; }
                 }
                 return true;
