@@ -170,7 +170,7 @@ namespace Lanvonor.Analysis.Sections
 
                 /* in Function Blocks and Parameterized Block the variable may be a member of the class */
                 /* we therefore need to make sure we retain it - as opposed to producing a label for it */
-                /* which later come into the instruction space - see Issue 102 */
+                /* which later come into the instruction space */
                 if (_pou.Type == Pou.PouType.FunctionBlock || _pou.Type == Pou.PouType.ParameterizedBlock)
                 {
                     if (varSummary.VariableClass == Variable.Class.Local || varSummary.VariableClass == Variable.Class.Global)
