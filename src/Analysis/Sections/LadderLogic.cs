@@ -389,8 +389,8 @@ namespace Lanvonor.Analysis.Sections
 
                         // If there are possible rungIds from connecting instructions,
                         // then more than one is an error.
-                        var ieHash2 = from n in hs where n != 0 select n;
-                        int count = ieHash2.Count();
+                        var nonZeroRungs = from n in hs where n != 0 select n;
+                        int count = nonZeroRungs.Count();
                         if (count > 1)
                         {
                             string errRungsList = string.Join(",", (from n in hs where n != 0 select n.ToString()).ToList());
@@ -401,7 +401,7 @@ namespace Lanvonor.Analysis.Sections
                         }
                         else if (count == 1)
                         {
-                            ins.rungId = ieHash2.First();
+                            ins.rungId = nonZeroRungs.First();
                         }
                         else
                         {
