@@ -252,7 +252,7 @@ namespace Lanvonor.Analysis.Sections
 
     /// <summary>If parent has pending derived messages, display them
     /// with the given prefix for each line and release them once shown.</summary>
-    void DisplayParentMsg(Variable parent, string sdent)
+    void DisplayParentMsg(Variable parent, string prefix)
     {
       if (parent == null || parent.DerivedMsgs == null)
       {
@@ -260,7 +260,7 @@ namespace Lanvonor.Analysis.Sections
       }
 
       // Messages are kept if display fails, so a later call can show them again.
-      parent.DerivedDisplayed = parent.DerivedMsgs.Display(sdent, _flags.MsgFlag);
+      parent.DerivedDisplayed = parent.DerivedMsgs.Display(prefix, _flags.MsgFlag);
       if (parent.DerivedDisplayed)
       {
         parent.DerivedMsgs.Clear();
