@@ -244,9 +244,9 @@ namespace Lanvonor.Reporting.Access
             else
             {
                 string candidates = criteria.Trim();
-                foreach (char candidate1 in candidates)
+                foreach (char candidate in candidates)
                 {
-                    switch (candidate1)
+                    switch (candidate)
                     {
                         case 'i':
                             if ( InputScan != State.Ignore )
@@ -496,16 +496,16 @@ namespace Lanvonor.Reporting.Access
         {
             // CriteriaSplit is used as a regular expression pattern, so any value assigned to it
             // must be a valid pattern. A null options string throws here.
-            string[] maybies = Regex.Split(options, CriteriaSplit);
+            string[] segments = Regex.Split(options, CriteriaSplit);
 
-            List<AccessCriteriaOpt> dne = new List<AccessCriteriaOpt>();
+            List<AccessCriteriaOpt> criteriaList = new List<AccessCriteriaOpt>();
 
-            foreach (string maybe in maybies)
+            foreach (string segment in segments)
             {
-                dne.Add(new AccessCriteriaOpt(maybe));
+                criteriaList.Add(new AccessCriteriaOpt(segment));
             }
 
-            return dne;
+            return criteriaList;
         }
     }
 }
