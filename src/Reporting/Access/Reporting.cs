@@ -213,9 +213,9 @@ namespace Lanvonor.Reporting.Access
         // first is really "not the first": it becomes true after the first item, so the
         // alternatives are joined with "/".
         bool first = false;
-        foreach(AccessCriteriaOpt xx in report.AccessCriteriaList.Value)
+        foreach(AccessCriteriaOpt criteria in report.AccessCriteriaList.Value)
           {
-          stb.AppendFormat("{0}{1}", (first ? "/" : ""), xx.Dump1(false));
+          stb.AppendFormat("{0}{1}", (first ? "/" : ""), criteria.Dump1(false));
           first = true;
           }
         }
@@ -283,10 +283,10 @@ namespace Lanvonor.Reporting.Access
           // do not line up exactly under the details.
           string spaces1 = new string(' ', pos + 6 + 15 + ArgBase.MarkerShort.Length + report.AccessCriteriaList.ShortName.Length + 1);
           bool first = true;
-          foreach (AccessCriteriaOpt xx in report.AccessCriteriaList.Value)
+          foreach (AccessCriteriaOpt criteria in report.AccessCriteriaList.Value)
             {
             string prefix = first ? "   " : "or ";
-            MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, "{0}{1}{2} {3}", spaces1, prefix, xx.Dump1(false), xx.Dump1(true));
+            MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, "{0}{1}{2} {3}", spaces1, prefix, criteria.Dump1(false), criteria.Dump1(true));
             first = false;
             }
           }
