@@ -106,7 +106,7 @@ namespace Lanvonor.Reporting.Access
         }
 
 
-      messages.Add(MsgElement.Severity.Normal, (string)null);
+      messages.Add(MsgElement.Severity.Normal, null);
       messages.Add(MsgElement.Severity.Normal, "Finished processing all of the reports");
       return result;
       }
@@ -261,23 +261,23 @@ namespace Lanvonor.Reporting.Access
         Separators.GenericSection(flag, Separators.Type.SubSection, pos + 4, 2, "Filter Parameters", true);
         if (report.NameRegex.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Name Regex", report.NameRegex.ShortName, report.NameRegex.Value));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Name Regex", report.NameRegex.ShortName, report.NameRegex.Value));
           }
 
         if (report.AddressRegex.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Address Regex", report.AddressRegex.ShortName, report.AddressRegex.Value));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Address Regex", report.AddressRegex.ShortName, report.AddressRegex.Value));
           }
 
         if (report.DescriptionRegex.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Comment Regex", report.DescriptionRegex.ShortName, report.DescriptionRegex.Value));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Comment Regex", report.DescriptionRegex.ShortName, report.DescriptionRegex.Value));
           }
 
 
         if (report.AccessCriteriaList.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Access Criteria", report.AccessCriteriaList.ShortName, report.AccessCriteriaList.Input));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Access Criteria", report.AccessCriteriaList.ShortName, report.AccessCriteriaList.Input));
           // Indents the per-criterion lines past the tag column and the option marker and name.
           // The fixed 15 does not match the 18-wide tag column in CriteriaHelper, so these lines
           // do not line up exactly under the details.
@@ -286,38 +286,38 @@ namespace Lanvonor.Reporting.Access
           foreach (AccessCriteriaOpt criteria in report.AccessCriteriaList.Value)
             {
             string prefix = first ? "   " : "or ";
-            MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, "{0}{1}{2} {3}", spaces1, prefix, criteria.Dump1(false), criteria.Dump1(true));
+            MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, "{0}{1}{2} {3}", spaces1, prefix, criteria.Dump1(false), criteria.Dump1(true));
             first = false;
             }
           }
 
         if (report.MemoryCriteria.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Memory Criteria", report.MemoryCriteria.ShortName, report.MemoryCriteria.Input));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Memory Criteria", report.MemoryCriteria.ShortName, report.MemoryCriteria.Input));
           }
 
         if (report.TypeCriteria.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Type Criteria", report.TypeCriteria.ShortName, report.TypeCriteria.Input));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Type Criteria", report.TypeCriteria.ShortName, report.TypeCriteria.Input));
           }
 
         if (!report.AccessCriteriaList.IsSet && !report.MemoryCriteria.IsSet && !report.TypeCriteria.IsSet && !report.NameRegex.IsSet && !report.AddressRegex.IsSet && !report.DescriptionRegex.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, "{0}(Default to All variables)", new string(' ', pos + 6));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, "{0}(Default to All variables)", new string(' ', pos + 6));
           }
 
         Separators.GenericSection(flag, Separators.Type.Section, pos + 4, 2, "Sort Order", true);
         if (report.SortCriteria.IsSet)
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 4, "Sort Criteria", report.SortCriteria.ShortName, $"{report.SortCriteria.Value.Dump(false)}   ({report.SortCriteria.Value.Dump(true)})"));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 4, "Sort Criteria", report.SortCriteria.ShortName, $"{report.SortCriteria.Value.Dump(false)}   ({report.SortCriteria.Value.Dump(true)})"));
           }
         else
           {
-          MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, "{0}(Default to By Name)", new string(' ', pos + 6));
+          MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, "{0}(Default to By Name)", new string(' ', pos + 6));
           }
 
         Separators.GenericSection(flag, Separators.Type.Section, pos + 4, 2, "Other", true);
-        MsgList.WriteLine(flag, MsgElement.Severity.Normal, (string)null, CriteriaHelper(pos + 6, "Selected Columns", report.ColumnSelect.ShortName, $"{report.ColumnSelect.Value.Dump(false)}   ({report.ColumnSelect.Value.Dump(true)})" ));
+        MsgList.WriteLine(flag, MsgElement.Severity.Normal, null, CriteriaHelper(pos + 6, "Selected Columns", report.ColumnSelect.ShortName, $"{report.ColumnSelect.Value.Dump(false)}   ({report.ColumnSelect.Value.Dump(true)})" ));
 
         MsgList.WriteLine(flag, MsgElement.Severity.Normal);
 
