@@ -157,21 +157,20 @@ namespace Lanvonor
                 maxClass, maxName, maxType);
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            // Despite its name, this is true once a line has been written, so a newline goes
-            // before every line except the first.
-            bool first = false;
+            // A newline goes before every line except the first.
+            bool wroteLine = false;
             string ind = new string(' ', indent);
             foreach (var l in lists)
             {
                 foreach (var pd in l)
                 {
-                    if (first)
+                    if (wroteLine)
                     {
                         sb.AppendLine();
                     }
                     sb.Append(string.Format(format, ind, 
                         ParamDef.UnClassify(pd.Class), pd.Name, pd.Type.ToString(), pd.Description));
-                    first = true;
+                    wroteLine = true;
                 }
             }
 

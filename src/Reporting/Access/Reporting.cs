@@ -210,13 +210,12 @@ namespace Lanvonor.Reporting.Access
       StringBuilder stb = new StringBuilder();
       if (report.AccessCriteriaList.IsSet)
         {
-        // first is really "not the first": it becomes true after the first item, so the
-        // alternatives are joined with "/".
-        bool first = false;
+        // The alternatives are joined with "/".
+        bool appended = false;
         foreach(AccessCriteriaOpt criteria in report.AccessCriteriaList.Value)
           {
-          stb.AppendFormat("{0}{1}", (first ? "/" : ""), criteria.Dump1(false));
-          first = true;
+          stb.AppendFormat("{0}{1}", (appended ? "/" : ""), criteria.Dump1(false));
+          appended = true;
           }
         }
       messages.Add(MsgElement.Severity.Normal, $"{indent}  {(report.AccessCriteriaList.IsSet ? $"With access criteria '{stb.ToString()}'" : "Without access criteria")}");
