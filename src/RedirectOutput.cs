@@ -40,9 +40,9 @@ namespace Lanvonor
                 // catch block uses the count to pop it and restore.
                 this._stack.Push(new Tuple<string, TextWriter>(_previousPath, Console.Out));
                 // Create truncates an existing file; append keeps its content.
-                var fs2 = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
-                var sw2 = new StreamWriter(fs2);
-                Console.SetOut(sw2);
+                var stream = new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write);
+                var writer = new StreamWriter(stream);
+                Console.SetOut(writer);
                 _previousPath = path;
 
                 retVal = true;
