@@ -129,17 +129,17 @@ namespace Lanvonor
             String func = "";
 
             int indent;
-            String ext1;
-            String ext2;
+            String title;
+            String divider;
             foreach (Exchange exchg in egdExchg.Exchanges)
             {
                 indent = 2;
-                ext1 = String.Format("{0} [ {1} {2} {3} ]", exchg.Name, exchg.ModeType, exchg.ModeType == Exchange.EModeType.Consumed ? "<=" : "=>", exchg.ModeType == Exchange.EModeType.Consumed ? exchg.ProducerID : exchg.Destination);
-                ext2 = Separators.MatchedLength(baseIndent, ext1.Length, indent, Separators.Type.SubSection);
+                title = String.Format("{0} [ {1} {2} {3} ]", exchg.Name, exchg.ModeType, exchg.ModeType == Exchange.EModeType.Consumed ? "<=" : "=>", exchg.ModeType == Exchange.EModeType.Consumed ? exchg.ProducerID : exchg.Destination);
+                divider = Separators.MatchedLength(baseIndent, title.Length, indent, Separators.Type.SubSection);
                 MsgList.WriteLine(flag, MsgElement.Severity.Normal);
-                MsgList.WriteLine(flag, MsgElement.Severity.Normal, ext2);
-                MsgList.WriteLine(flag, MsgElement.Severity.Normal, Separators.MatchMessage(baseIndent, indent, ext1));
-                MsgList.WriteLine(flag, MsgElement.Severity.Normal, ext2);
+                MsgList.WriteLine(flag, MsgElement.Severity.Normal, divider);
+                MsgList.WriteLine(flag, MsgElement.Severity.Normal, Separators.MatchMessage(baseIndent, indent, title));
+                MsgList.WriteLine(flag, MsgElement.Severity.Normal, divider);
                 try
                 {
                     foreach (VariableOrBlockDefinition varr in exchg.TransferDefinition.IOTransferTable)
