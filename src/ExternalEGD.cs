@@ -113,9 +113,7 @@ namespace Lanvonor
             }
             catch
             {
-                String msg = null;
-                msg = String.Format("Failed to process the EGD Configuration file {0}", egdFileName);
-                this.FailedToProcess(func, msg, flag);
+                this.FailedToProcess(func, String.Format("Failed to process the EGD Configuration file {0}", egdFileName), flag);
                 return null;
             }
             return egdExchg;
@@ -168,9 +166,7 @@ namespace Lanvonor
                 }
                 catch (Exception ex)
                 {
-                    String msg = null;
-                    msg = String.Format("Failed to process the EGD Exchange, {0}", ex.Message);
-                    this.FailedToProcess(func, msg, flag);
+                    this.FailedToProcess(func, String.Format("Failed to process the EGD Exchange, {0}", ex.Message), flag);
                     return false;
                 }
                 MsgList.WriteLine(flag, MsgElement.Severity.Normal);

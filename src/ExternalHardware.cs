@@ -87,9 +87,7 @@ namespace Lanvonor {
 				hwcConfig = (HardwareConfiguration)srlzr.Deserialize(stream);
 			}
 			catch {
-				string fail = null;
-				fail = string.Format("Failed to process the Hardware Configuration file {0}", hwcFileName);
-				FailedToProcess(errSource, fail, flag);
+				FailedToProcess(errSource, string.Format("Failed to process the Hardware Configuration file {0}", hwcFileName), flag);
 				return (null);
 			}
 
