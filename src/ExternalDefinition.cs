@@ -24,8 +24,6 @@ namespace Lanvonor
             string errSource = "";
             if ((data == null) || (files == null)) return (false);
 
-            string pad = new String(' ', 4);
-
             if (!GroupHeading(files.Count, "Function Block Interface Definition", files.Count > 0 ? Path.GetDirectoryName(Path.GetFullPath(files[0])) : "", flag)) return (false);
 
             int msgIndent = 2;            // Initial indent within sections. This is where messages by processes are displayed.

@@ -195,7 +195,6 @@ namespace Lanvonor
             String func = "";
 
             String name = varr.DisplayVarName;
-            String indent2 = new String(' ', baseIndent);
             String indent4 = new String(' ', baseIndent + 7);
 
             AccessCriteriaOpt acc = new AccessCriteriaOpt();
@@ -381,8 +380,6 @@ namespace Lanvonor
                         {
                             continue;
                         }
-                        List<String> refs = new List<String>();
-
                         mxBitsPerWord = Math.Max(mxBitsPerWord, varInRange.DataType.SizedData.BitSize);
 
                         msgs.Clear();

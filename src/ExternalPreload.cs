@@ -57,8 +57,6 @@ internal class ExternalPreload : ExternalFiles
 
     private bool ProcessVarXDoc(int indent, Data data, XDocument xDoc, string docName, MsgFlag flag)
     {
-        var strIndent = new string(' ', indent);
-
         int secDent = 2;
         var subDent = new string(' ', secDent + 2);
         SectionHeading("Processing", docName, flag, secDent);
