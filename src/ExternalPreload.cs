@@ -107,13 +107,13 @@ internal class ExternalPreload : ExternalFiles
         string errTag = "";
         // Every one of these child elements must exist, or Element returns null and reading Value
         // throws; there is no per-field default.
-        string varName = varDef.Element("Name").Value.ToString();
-        string varDataType = varDef.Element("DataType").Value.ToString();
-        string varAddress = varDef.Element("IOAddress").Value.ToString();
-        string varDesc = varDef.Element("Description").Value.ToString();
-        int? varArraySize1 = GetArraySize(varDef.Element("ArrayDimension1").Value.ToString());
-        int? varArraySize2 = GetArraySize(varDef.Element("ArrayDimension2").Value.ToString());            
-        string varPublish = varDef.Element("Publish").Value.ToString();
+        string varName = varDef.Element("Name").Value;
+        string varDataType = varDef.Element("DataType").Value;
+        string varAddress = varDef.Element("IOAddress").Value;
+        string varDesc = varDef.Element("Description").Value;
+        int? varArraySize1 = GetArraySize(varDef.Element("ArrayDimension1").Value);
+        int? varArraySize2 = GetArraySize(varDef.Element("ArrayDimension2").Value);            
+        string varPublish = varDef.Element("Publish").Value;
 
         // Make sure there's nothing dumb in the address
         varAddress = Regex.Replace(varAddress, @"<Symbolic>", "", RegexOptions.IgnoreCase);
