@@ -11,6 +11,7 @@ using Lanvonor.Hardware.Xml;
 using Lanvonor.Reporting.Access;
 using Lanvonor.Utility;
 using Lanvonor.Extensions;
+using Lanvonor.Instructions.Utility;
 
 namespace Lanvonor {
 	/// <summary>
@@ -254,7 +255,7 @@ namespace Lanvonor {
                                 bool isBit = (dataSize == Address.MSize.Bit);               // Will be either bit or whole word (16)
                                 // incr is the number of bits per address step. A WORD address
                                 // covers 16 bits and a bit address covers 1.
-                                int incr = isBit ? 1 : 16;                                  // As above
+                                int incr = isBit ? 1 : SizedData.RegisterWidth;             // As above
                                 string refListing = String.Format("{0}{1,-4}{2,10}  {3,3}  {4,-9}  {5,25} {6}",
                                     new String(' ', offset + 10),
                                     mclass,
