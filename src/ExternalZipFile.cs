@@ -27,9 +27,9 @@ namespace Lanvonor
         {
             using (ZipFile zip = ZipFile.Read(zipName))
             {
-                ZipEntry en = zip[fileName];
-                if (en == null) return false;
-                en.Extract(stream);
+                ZipEntry entry = zip[fileName];
+                if (entry == null) return false;
+                entry.Extract(stream);
             }
             return true;
         }
@@ -39,7 +39,7 @@ namespace Lanvonor
         /// </summary>
         public static String ZipTOC(String file, int indent = 0)
         {
-            String s = new String(' ', indent);
+            String pad = new String(' ', indent);
             StringBuilder sb = new StringBuilder();
             using (ZipFile zip = ZipFile.Read(file))
             {
@@ -48,20 +48,20 @@ namespace Lanvonor
                 {
                     if (first)
                     {
-                        sb.AppendLine(String.Format("{0}Zipfile: {1}", s, zip.Name));
+                        sb.AppendLine(String.Format("{0}Zipfile: {1}", pad, zip.Name));
                         // A comment of only whitespace is treated as no comment.
                         if (zip.Comment != null && zip.Comment.Trim() != "")
                         {
-                            sb.AppendLine(String.Format("{0}Comment {1}", s, zip.Comment));
+                            sb.AppendLine(String.Format("{0}Comment {1}", pad, zip.Comment));
                         }
                         sb.AppendLine();
                         sb.AppendLine(String.Format("{0}{1,-22} {2,8}  {3,5} {4,8} {5,3} {6}",
-                            s, "Modified", "Size", "Ratio", "Packed", "pw?", "Filename"));
-                        sb.AppendLine(String.Format("{0}{1}", s, new String('-', 77)));
+                            pad, "Modified", "Size", "Ratio", "Packed", "pw?", "Filename"));
+                        sb.AppendLine(String.Format("{0}{1}", pad, new String('-', 77)));
                         first = false;
                     }
                     sb.AppendLine(String.Format("{0}{1,-22} {2,8} {3,5:F0}% {4,8} {5,3} {6}",
-                        s, e.LastModified.ToString("yyyy-MM-dd HH:mm:ss"), e.UncompressedSize, e.CompressionRatio, e.CompressedSize,
+                        pad, e.LastModified.ToString("yyyy-MM-dd HH:mm:ss"), e.UncompressedSize, e.CompressionRatio, e.CompressedSize,
                         e.UsesEncryption ? "Y" : "N",
                         e.FileName));
                 }
