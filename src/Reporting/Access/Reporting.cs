@@ -143,8 +143,7 @@ namespace Lanvonor.Reporting.Access
     static string FileHelperPadding(int width, string text)
       {
       int n = text.Length;
-      string padding = new string(' ', width > n ? width - n : 0);
-      return padding;
+      return new string(' ', width > n ? width - n : 0);
 
       }
 
