@@ -55,13 +55,13 @@ namespace Lanvonor.Instructions
 		public Contact(XElement instr, Data data, Pou pou, bool annotateID)
 			: base(instr, data, pou, annotateID)
 		{
-			Type tipo;
+			Type cType;
 			// Enum.TryParse also accepts any integer string, so the ID must also be defined in Type.
-			if (!Enum.TryParse<Type>(instrInfo.instrId.ToString(), true, out tipo) || !Enum.IsDefined(typeof(Type), tipo))
+			if (!Enum.TryParse<Type>(instrInfo.instrId.ToString(), true, out cType) || !Enum.IsDefined(typeof(Type), cType))
 			{
 				throw new ArgumentException("Contact(XElement instr) instrId " + instrInfo.instrId + " is not a valid contact");
 			}
-			type = tipo;
+			type = cType;
 
 			// Get the name of the Variable
 			XElement var;
